@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using Security;
 
 /// <summary>
 /// Single persistent object that owns the container, forwards frame, pause, quit and save events,

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using CountryData;
 
 /// <summary>
 /// One tile in the new-game layout carousel; its id is the layout index passed back to NewGameView.

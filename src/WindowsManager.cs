@@ -546,7 +546,7 @@ public class WindowsManager : ICoreManager
 	protected void OnBackButtonPressed()
 	{
 		// The back button is ignored while a level is loading.
-		if (LevelsManager.levelLoadingState != LevelsManager.LOADING_STATE.LEVEL_READY)
+		if (LevelsManager.levelLoadingState != LevelsManager.LoadingState.Idle)
 			return;
 		
 		// Goes from the top window down: the first window that handles the back button takes it

@@ -1,0 +1,10 @@
+// Stand-in for Facebook.Unity.HttpMethod (Facebook SDK): the Graph API request method.
+namespace Facebook.Unity
+{
+	public enum HttpMethod
+	{
+		GET,
+		POST,
+		DELETE
+	}
+}

@@ -1,0 +1,44 @@
+// Stand-in for UnityEngine.Mathf (Unity engine): float maths helpers with Unity's rounding and clamping.
+using System;
+
+namespace UnityEngine
+{
+	public struct Mathf
+	{
+		public const float Infinity = float.PositiveInfinity;
+		public const float Deg2Rad = (float)Math.PI / 180f;
+		public static readonly float Epsilon = float.Epsilon;
+
+		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+		public static float Abs(float f) { return Math.Abs(f); }
+		public static int Abs(int value) { return Math.Abs(value); }
+		public static float Min(float a, float b) { return a < b ? a : b; }
+		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+
+		// Halves round to the even neighbour, as in Unity.
+		public static float Round(float f) { return (float)Math.Round(f); }
+		public static int RoundToInt(float f) { return (int)Math.Round(f); }
+		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
+		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+
+		public static float Clamp(float value, float min, float max)
+		{
+			return value < min ? min : value > max ? max : value;
+		}
+
+		public static int Clamp(int value, int min, int max)
+		{
+			return value < min ? min : value > max ? max : value;
+		}
+
+		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
+		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+
+		public static bool Approximately(float a, float b)
+		{
+			return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
+		}
+	}
+}
