@@ -42,6 +42,12 @@ public class LeanTween : MonoBehaviour
 		}
 	}
 
+	/// <summary>The tweens run on this object, so they end with it (as when the player is reset).</summary>
+	void OnDestroy()
+	{
+		if (ReferenceEquals(runner, this)) cancelAll(false);
+	}
+
 	static void Remove(LTDescr t)
 	{
 		t.cancelled = true;

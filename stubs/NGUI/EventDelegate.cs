@@ -32,21 +32,6 @@ public class EventDelegate
 		mMethodName = methodName;
 	}
 
-	public MonoBehaviour target
-	{
-		get { return mTarget; }
-	}
-
-	public string methodName
-	{
-		get { return mMethodName; }
-	}
-
-	public bool isValid
-	{
-		get { return mCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName)); }
-	}
-
 	/// <summary>Calls the delegate; false when there is nothing to call (no method, or its object is destroyed).</summary>
 	public bool Execute()
 	{
@@ -99,20 +84,5 @@ public class EventDelegate
 			}
 			i++;
 		}
-	}
-
-	public static bool IsValid(List<EventDelegate> list)
-	{
-		if (list != null)
-			foreach (EventDelegate del in list)
-				if (del != null && del.isValid)
-					return true;
-		return false;
-	}
-
-	public override string ToString()
-	{
-		if (mCallback != null) return mCallback.Method.Name;
-		return mTarget != null ? mTarget.GetType().Name + "." + mMethodName : "[delegate]";
 	}
 }

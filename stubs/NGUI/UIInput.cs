@@ -13,8 +13,6 @@ public class UIInput : MonoBehaviour
 
 	public UILabel label;
 	public InputType inputType = InputType.Standard;
-	/// <summary>Maximum number of characters; 0 for no limit.</summary>
-	public int characterLimit;
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] string mValue = "";
@@ -29,7 +27,6 @@ public class UIInput : MonoBehaviour
 		{
 			Init();
 			string v = value ?? "";
-			if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
 			if (mValue == v) return;
 			mValue = v;
 			UpdateLabel();

@@ -1,15 +1,11 @@
 // Stand-in for UIPanel (NGUI): groups the widgets below it; has a draw depth, an alpha for all of
 // them and an optional clip region that scroll views move.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIPanel : UIRect
 {
 	public delegate void OnClippingMoved(UIPanel panel);
-
-	/// <summary>Every enabled panel of the scene.</summary>
-	public static readonly List<UIPanel> list = new List<UIPanel>();
 
 	public int depth;
 	[SerializeField] float mAlpha = 1f;
@@ -86,15 +82,5 @@ public class UIPanel : UIRect
 			Vector3[] c = worldCorners;
 			return transform.InverseTransformPoint(c[1]).y - transform.InverseTransformPoint(c[0]).y;
 		}
-	}
-
-	void OnEnable()
-	{
-		list.Add(this);
-	}
-
-	void OnDisable()
-	{
-		list.Remove(this);
 	}
 }

@@ -30,24 +30,17 @@ public class UIWidget : UIRect
 		get { return NGUIMath.GetPivotOffset(pivot); }
 	}
 
-	/// <summary>Corners in the widget's own space, placed around its pivot.</summary>
-	public Vector3[] localCorners
+	public override Vector3[] worldCorners
 	{
 		get
 		{
 			Vector2 po = pivotOffset;
 			float x0 = -po.x * width, y0 = -po.y * height, x1 = x0 + width, y1 = y0 + height;
-			return new[] { new Vector3(x0, y0, 0f), new Vector3(x0, y1, 0f), new Vector3(x1, y1, 0f), new Vector3(x1, y0, 0f) };
-		}
-	}
-
-	public override Vector3[] worldCorners
-	{
-		get
-		{
-			Vector3[] c = localCorners;
-			for (int i = 0; i < 4; i++) c[i] = transform.TransformPoint(c[i]);
-			return c;
+			return new[]
+			{
+				transform.TransformPoint(new Vector3(x0, y0, 0f)), transform.TransformPoint(new Vector3(x0, y1, 0f)),
+				transform.TransformPoint(new Vector3(x1, y1, 0f)), transform.TransformPoint(new Vector3(x1, y0, 0f))
+			};
 		}
 	}
 

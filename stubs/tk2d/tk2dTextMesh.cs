@@ -7,7 +7,6 @@ public class tk2dTextMesh : MonoBehaviour
 {
 	public tk2dFontData font;
 	public int maxChars = 16;
-	public Color color = Color.white;
 	public Vector3 scale = Vector3.one;
 	[SerializeField] string _text = "";
 
