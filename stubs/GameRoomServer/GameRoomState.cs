@@ -54,7 +54,6 @@ namespace GameRoomServerStandIn
 		private sealed class Session
 		{
 			public string Id;
-			public string Type;
 			public long UserId;
 			public DateTime Expires;
 		}
@@ -81,8 +80,7 @@ namespace GameRoomServerStandIn
 		{
 			if (string.IsNullOrWhiteSpace(type))
 				return string.Empty;
-			var session = new Session { Id = Guid.NewGuid().ToString("N"), Type = type.Trim() };
-			session.Expires = DateTime.UtcNow + SessionLifetime;
+			var session = new Session { Id = Guid.NewGuid().ToString("N"), Expires = DateTime.UtcNow + SessionLifetime };
 			sessions.Add(session.Id, session);
 			return session.Id;
 		}

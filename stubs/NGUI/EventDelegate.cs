@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using UnityEngine;
 
 [Serializable]
@@ -47,7 +48,14 @@ public class EventDelegate
 			Debug.LogError("EventDelegate: " + mTarget.GetType().Name + " has no parameterless method " + mMethodName);
 			return false;
 		}
-		method.Invoke(method.IsStatic ? null : mTarget, null);
+		try
+		{
+			method.Invoke(method.IsStatic ? null : mTarget, null);
+		}
+		catch (TargetInvocationException e) when (e.InnerException != null)
+		{
+			ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+		}
 		return true;
 	}
 

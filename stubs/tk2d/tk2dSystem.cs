@@ -1,6 +1,5 @@
 // Stand-in for tk2dSystem (2D Toolkit): loads 2D Toolkit assets by name from Resources, preferring the
 // variant of the current platform ("NAME@PLATFORM").
-using System;
 using UnityEngine;
 
 public class tk2dSystem

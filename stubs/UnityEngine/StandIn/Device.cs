@@ -40,11 +40,11 @@ namespace UnityEngine.StandIn
 			{
 				return "";
 			}
-			string command = FirstWord(line, out string rest);
+			string command = FirstWord(line, out string rest).ToLowerInvariant();
 			float[] n = Numbers(rest);
 			try
 			{
-				switch (command.ToLowerInvariant())
+				switch (command)
 				{
 					case "tap":
 						if (n == null || n.Length != 2) break;
