@@ -42,8 +42,6 @@ public class ViewController : MonoBehaviourEx
 	/// </summary>
 	public class ViewTransientData
 	{
-		public WindowState State;
-
 		/// <summary>
 		/// Close handlers of other objects, so they still hear the rebuilt window close.
 		/// </summary>
@@ -104,8 +102,6 @@ public class ViewController : MonoBehaviourEx
 	protected bool inputBlockNeeded = true;
 
 	protected UIPanel cachedPanel;
-
-	protected ViewTransientData transientData;
 
 	private static GameObject inputBlockerPrefab;
 
@@ -275,7 +271,6 @@ public class ViewController : MonoBehaviourEx
 	/// </summary>
 	public virtual void Init()
 	{
-		initCalled = true;
 		SetAlpha(0f);
 	}
 
@@ -284,7 +279,6 @@ public class ViewController : MonoBehaviourEx
 	/// </summary>
 	public virtual void InitTransiented(ViewTransientData data)
 	{
-		transientData = data;
 		if (data != null && data.WindowClosedHandlers != null)
 		{
 			OnWindowClosed += data.WindowClosedHandlers;
@@ -294,7 +288,6 @@ public class ViewController : MonoBehaviourEx
 	public virtual ViewTransientData GetTransientData()
 	{
 		ViewTransientData data = new ViewTransientData();
-		data.State = state;
 		if (OnWindowClosed != null)
 		{
 			foreach (Delegate handler in OnWindowClosed.GetInvocationList())

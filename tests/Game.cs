@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using GameRoomServerStandIn;
+
+/// <summary>
+/// One run of the program as the host starts it, in a fresh load context so each start begins from clean
+/// statics, driven with the device's commands. Data lives in the given persistent folder.
+/// </summary>
+public sealed class Game : IDisposable
+{
+	sealed class Context : AssemblyLoadContext
+	{
+		public Context() : base(true) { }
+
+		protected override Assembly Load(AssemblyName name)
+		{
+			string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+			return name.Name.StartsWith("xunit") || !File.Exists(path) ? null : LoadFromAssemblyPath(path);
+		}
+	}
+
+	static GameRoomServer server;
+
+	readonly Context context = new Context();
+	readonly Func<string, string> execute;
+	public readonly StringWriter Log = new StringWriter();
+	public readonly string DataPath;
+
+	public Game(string dataPath = null, bool withServer = true)
+	{
+		DataPath = dataPath ?? Directory.CreateTempSubdirectory("mahjong").FullName;
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
+		if (withServer && server == null)
+		{
+			server = new GameRoomServer(0);
+			server.Start();
+		}
+		int port = withServer ? server.Port : 1;
+		Environment.SetEnvironmentVariable("WWW_HOST_MAP", $"gameroom.example=127.0.0.1:{port};leaderboard.example=127.0.0.1:{port}");
+		Type player = Type("Stubs", "UnityEngine.StandIn.Player");
+		player.GetProperty("LogWriter").SetValue(null, Log);
+		Type("MahjongHost", "GameScene").GetMethod("Start").Invoke(null, new object[] { 1280, 720 });
+		execute = Type("Stubs", "UnityEngine.StandIn.Device").GetMethod("Execute").CreateDelegate<Func<string, string>>();
+	}
+
+	public Type Type(string assembly, string name)
+	{
+		return context.LoadFromAssemblyName(new AssemblyName(assembly)).GetType(name, true);
+	}
+
+	/// <summary>
+	/// Runs one device command (tap, click, wait, screen …) and returns what it printed.
+	/// </summary>
+	public string Do(string command)
+	{
+		return execute(command);
+	}
+
+	public void Dispose()
+	{
+		if (!Type("Stubs", "UnityEngine.StandIn.Player").GetProperty("QuitRequested").GetValue(null).Equals(true))
+		{
+			Do("quit");
+		}
+		context.Unload();
+	}
+}
