@@ -18,7 +18,12 @@ public static class Serialization
 	{
 		public override Type BindToType(string assemblyName, string typeName)
 		{
-			Type type = null;
+			// The game's own types first, from the assembly that holds this class.
+			Type type = typeof(Serialization).Assembly.GetType(typeName, false);
+			if (type != null)
+			{
+				return type;
+			}
 			try
 			{
 				type = base.BindToType(assemblyName, typeName);

@@ -67,3 +67,23 @@ public sealed class Game : IDisposable
 		context.Unload();
 	}
 }
+
+/// <summary>
+/// A board tile as the screen dump shows it: its index in the layout, face, colour and screen position.
+/// </summary>
+public record BoardTile(int Index, string Face, string Color, int X, int Y)
+{
+	static readonly System.Text.RegularExpressions.Regex Line =
+		new(@"^tile Tile\((\d+)\)\S* (\S+) (\S+) at (-?\d+),(-?\d+)$", System.Text.RegularExpressions.RegexOptions.Multiline);
+
+	public static System.Collections.Generic.List<BoardTile> Parse(string screen)
+	{
+		var tiles = new System.Collections.Generic.List<BoardTile>();
+		foreach (System.Text.RegularExpressions.Match m in Line.Matches(screen.Replace("\r", "")))
+		{
+			tiles.Add(new BoardTile(int.Parse(m.Groups[1].Value), m.Groups[2].Value, m.Groups[3].Value,
+				int.Parse(m.Groups[4].Value), int.Parse(m.Groups[5].Value)));
+		}
+		return tiles;
+	}
+}
