@@ -29,6 +29,11 @@ public static class GameScene
 		cameraObject.tag = "MainCamera";
 		cameraObject.AddComponent<SceneLayer>().cameras.Add(camera);
 		var zoomer = cameraObject.AddComponent<OrthoCameraZoomer>();
+		// As the inspector would set it: pinches rest between the whole board and 200 %, overshooting to
+		// 240 % and springing back.
+		zoomer.targetZoom = 200f;
+		zoomer.SpringCalmVal = 200f;
+		zoomer.SpringTargetVal = 240f;
 
 		var board = new GameObject("Mahjong");
 		var mahjong = board.AddComponent<Mahjong>();

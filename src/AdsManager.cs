@@ -1,10 +1,11 @@
 using System;
 using System.Collections;
+using GoogleMobileAds.Api;
 using UnityEngine;
 
 /// <summary>
 /// Banner and video ads. Loaded from Resources/CoreManagers/AdsManager. The ad network is a stand-in:
-/// a video "loads" after videoLoadTime, an ad shown is logged and "closes" after adDisplayTime.
+/// a video "loads" after videoLoadTime (fails offline), an ad shown is logged and "closes" after adDisplayTime.
 /// </summary>
 public class AdsManager : MonoBehaviour
 {
@@ -27,6 +28,7 @@ public class AdsManager : MonoBehaviour
 	public bool videoAdsEnabled = true;
 	public float videoLoadTime = 1f;
 	public float adDisplayTime = 2f;
+	public float retryTime = 30f;
 
 	protected bool videoLoaded = false;
 	protected bool showingAd = false;
@@ -117,7 +119,25 @@ public class AdsManager : MonoBehaviour
 			yield break;
 		}
 		yield return new WaitForSeconds(videoLoadTime);
+		// The ad network cannot be reached offline: the load fails and is tried again later.
+		if (Application.internetReachability == NetworkReachability.NotReachable)
+		{
+			HandleVideoFailedToLoad(this, new AdFailedToLoadEventArgs { Message = "Network Error" });
+			yield break;
+		}
 		videoLoaded = true;
+	}
+
+	private void HandleVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
+	{
+		Debug.Log("Ads: video failed to load: " + args.Message);
+		StartCoroutine(RetryLoadVideo());
+	}
+
+	private IEnumerator RetryLoadVideo()
+	{
+		yield return new WaitForSeconds(retryTime);
+		yield return LoadVideo();
 	}
 
 	protected static void RaiseAdEnded(bool shown)

@@ -161,6 +161,13 @@ public class AudioManager : MonoBehaviour, ICoreManager
 	/// </summary>
 	public void PreparePlaylistForNextLevel(int levelID, bool useFading, float fadingTime)
 	{
+		// The level the player opened at start gets no switch call (LevelsManager.SyncCurLevel):
+		// with no music begun yet, its playlist starts at once.
+		if (currentPlaylist == null)
+		{
+			SwitchPlaylistToCurrentLevel(levelID, useFading, fadingTime);
+			return;
+		}
 		nextPlaylist = GetPlaylist(levelID);
 		if (nextPlaylist == currentPlaylist)
 		{

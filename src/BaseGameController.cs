@@ -70,9 +70,21 @@ public class BaseGameController
 		return true;
 	}
 
+	/// <summary>
+	/// By reference: Timer.Equals compares values, so a refused duplicate that stops itself must not
+	/// remove the running timer it looks like.
+	/// </summary>
 	public void RemoveTimer(Timer timer)
 	{
-		timersModel.Timers.Remove(timer);
+		List<Timer> timers = timersModel.Timers;
+		for (int i = 0; i < timers.Count; i++)
+		{
+			if (ReferenceEquals(timers[i], timer))
+			{
+				timers.RemoveAt(i);
+				return;
+			}
+		}
 	}
 
 	/// <summary>

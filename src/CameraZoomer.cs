@@ -110,6 +110,11 @@ public abstract class CameraZoomer : MonoBehaviourEx
 
 	private float sourceOrthoSize;
 
+	/// <summary>
+	/// Screen width over height when the starting view was recorded.
+	/// </summary>
+	private float sourceAspect;
+
 	private Vector3 sourcePosition;
 
 	private Vector2 leftBottomPoint;
@@ -292,11 +297,14 @@ public abstract class CameraZoomer : MonoBehaviourEx
 		if (!sourceRecorded)
 		{
 			sourceOrthoSize = cachedCamera.orthographicSize;
+			sourceAspect = (float)Screen.width / Screen.height;
 			sourcePosition = cameraTransform.position;
 			sourceRecorded = true;
 		}
 		StopZoomTween();
-		cachedCamera.orthographicSize = sourceOrthoSize;
+		// A narrower screen (after a rotation) gets a taller starting view of the same width, so the
+		// whole board stays in sight.
+		cachedCamera.orthographicSize = sourceOrthoSize * Mathf.Max(1f, sourceAspect * Screen.height / Screen.width);
 		cameraTransform.position = sourcePosition;
 
 		isZooming = false;

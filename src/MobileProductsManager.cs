@@ -138,6 +138,8 @@ public class MobileProductsManager : ProductsManager, IStoreListener
             Debug.Log("RestorePurchases FAIL. Not initialized.");
             return;
         }
+        // Google Play hands owned products back at initialization (recorded in OnInitialized).
+        base.RestorePurchases(OnComplete);
     }
 
     #region IStoreListener

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
@@ -16,10 +17,21 @@ public static class Serialization
 {
 	private class GameTypesBinder : DefaultSerializationBinder
 	{
+		private static Assembly GameAssembly(AssemblyName name)
+		{
+			Assembly game = typeof(Serialization).Assembly;
+			return name.Name == game.GetName().Name ? game : Assembly.Load(name);
+		}
+
 		public override Type BindToType(string assemblyName, string typeName)
 		{
-			// The game's own types first, from the assembly that holds this class.
+			// The game's own types first, from the assembly that holds this class; a generic type
+			// (a list of results) takes the game's types among its arguments from there too.
 			Type type = typeof(Serialization).Assembly.GetType(typeName, false);
+			if (type == null && assemblyName != null && typeName.Contains("[["))
+			{
+				type = Type.GetType(typeName + ", " + assemblyName, GameAssembly, null, false);
+			}
 			if (type != null)
 			{
 				return type;

@@ -539,6 +539,8 @@ public class WindowsManager : ICoreManager
 		foreach (var pd in panelDepths)
 			if (pd.Key != null)
 				pd.Key.depth = pd.Value;
+		// The rebuilt windows took their old depths back, so the back button's order is sorted again.
+		SortWindows();
 	}
 	
 	#endregion

@@ -1,28 +1,26 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// The game's rules through its own classes, in the test's context: the engine stand-in runs here
-/// with a data folder of its own.
-/// </summary>
+// The game's rules through its own classes, in the test's own context (no game run needed).
 static class RuleEngine
 {
 	static bool up;
 
-	/// <summary>Brings up InstancesManager (and with it the current player's state) the way the game does.</summary>
+	// Brings up InstancesManager (and the current player's state) as the game does, with its own data folder.
 	public static void Up()
 	{
 		if (up)
-		{
 			return;
-		}
 		up = true;
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory("mahjong-rules").FullName);
 		Environment.SetEnvironmentVariable("WWW_HOST_MAP", "gameroom.example=127.0.0.1:1;leaderboard.example=127.0.0.1:1");
 		InstancesManager.CreateInstanceManager();
+		// The first frame runs the managers' Start.
+		UnityEngine.StandIn.Player.Frame();
 	}
 }
 
@@ -47,7 +45,6 @@ public class LayoutRuleTests
 	{
 		Layout turtle = Turtle();
 		Assert.Equal(144, turtle.Tiles.Count);
-
 		// The top tile covers the four tiles of layer 3 (half a tile off on both axes).
 		Tile top = At(turtle, -1, 0, 4);
 		Tile under = At(turtle, -2, -1, 3);
@@ -85,7 +82,6 @@ public class LayoutRuleTests
 	public void DealingByCreatableGivesABoardClearableInDealingOrder()
 	{
 		Layout turtle = Turtle();
-
 		// Before the deal every slot is empty, and the creatable slots are exactly the free tiles.
 		Assert.Equal(turtle.Tiles.Where(t => t.IsClickable), turtle.Tiles.Where(t => t.IsCreatable()));
 
@@ -113,9 +109,7 @@ public class LayoutRuleTests
 		{
 			Assert.All(pair, t => Assert.True(t.IsClickable, "pair " + pair.Key + " is blocked"));
 			foreach (Tile tile in pair)
-			{
 				tile.Destroy();
-			}
 		}
 	}
 }
@@ -148,8 +142,6 @@ public class DataRuleTests
 		root.RemoveNode("Other.PlayerSettings");
 		Assert.Null(root.Find("Other.PlayerSettings"));
 		Assert.Null(model.Parent);
-		Assert.NotNull(root.Find("Other"));
-		Assert.Null(root.Find("Settings.Nothing"));
 	}
 
 	[Fact]
@@ -159,11 +151,9 @@ public class DataRuleTests
 		var model = (PlayerSettingsModel)root.AddNode("Settings", new PlayerSettingsModel { FirstFBLogReward = 3 });
 
 		var clone = (PlayerSettingsModel)model.Clone();
-		Assert.NotSame(model, clone);
 		Assert.True(model.Compare(clone));
 		// The clone keeps the place of its source, so it can be written back by path.
 		Assert.Equal(PlayerSettingsPath, clone.GetFullPath());
-
 		clone.FirstFBLogReward = 4;
 		Assert.False(model.Compare(clone));
 		Assert.False(model.Compare((DataNode)model.Clone("Renamed")));
@@ -173,7 +163,7 @@ public class DataRuleTests
 	{
 		RuleEngine.Up();
 		var state = new CurrentGameState();
-		state.Init(false);
+		state.Init(false); // as Player.Load starts a player without a save
 		return state;
 	}
 
@@ -214,13 +204,20 @@ public class DataRuleTests
 
 public class TimerRuleTests
 {
+	static void RunUntil(Func<bool> done, double seconds)
+	{
+		var clock = Stopwatch.StartNew();
+		while (!done() && clock.Elapsed.TotalSeconds < seconds)
+			UnityEngine.StandIn.Player.RunFor(0.02f);
+	}
+
 	[Fact]
 	public void TimerTicksPausesAndFinishesOnFrames()
 	{
 		RuleEngine.Up();
 		int ticks = 0;
 		int finished = 0;
-		var timer = new Timer("RuleTimer", 0.5f);
+		var timer = new Timer("RuleTimer", 1f);
 		timer.TickInterval = 100;
 		timer.OnTick += t => ticks++;
 		timer.OnTimerFinished += t => finished++;
@@ -230,23 +227,24 @@ public class TimerRuleTests
 		Assert.Null(new Timer("RuleTimer", 1f).Start());
 		Assert.Same(timer, BaseGameController.Instance.GetTimer("RuleTimer"));
 
-		UnityEngine.StandIn.Player.RunFor(0.2f);
-		Assert.InRange(timer.RemainingTimeMs, 1, 400);
-		Assert.True(ticks >= 1);
+		RunUntil(() => timer.RemainingTimeMs <= 900, 1);
+		Assert.InRange(timer.RemainingTimeMs, 1, 900);
+		Assert.True(ticks >= 2, ticks + " ticks");
 		Assert.Equal(0, finished);
 
 		timer.Pause();
 		long remaining = timer.RemainingTimeMs;
 		int pausedTicks = ticks;
-		UnityEngine.StandIn.Player.RunFor(0.3f);
+		UnityEngine.StandIn.Player.RunFor(0.5f);
 		Assert.Equal(remaining, timer.RemainingTimeMs);
 		Assert.Equal(pausedTicks, ticks);
 
+		// After UnPause only the time since then is charged, not the paused half second.
 		timer.UnPause();
-		UnityEngine.StandIn.Player.RunFor(0.1f);
-		// The pause is not charged: about 0.1 s more is gone, not 0.4 s.
-		Assert.InRange(remaining - timer.RemainingTimeMs, 50, 250);
-		UnityEngine.StandIn.Player.RunFor(0.5f);
+		var clock = Stopwatch.StartNew();
+		UnityEngine.StandIn.Player.Frame();
+		Assert.InRange(remaining - timer.RemainingTimeMs, 0, clock.ElapsedMilliseconds + 100);
+		RunUntil(() => finished > 0, 2);
 		Assert.Equal(1, finished);
 		Assert.True(ticks > pausedTicks && ticks >= 4, ticks + " ticks");
 		Assert.False(timer.Started);

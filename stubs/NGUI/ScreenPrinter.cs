@@ -15,6 +15,7 @@ namespace UnityEngine.StandIn
 		///   window NAME depth D alpha A
 		///     label NAME: TEXT          (enabled, visible UILabel; line breaks written as \n)
 		///     sprite NAME: SPRITENAME   (enabled, visible UISprite)
+		///     texture NAME: WxH|none    (enabled, visible UITexture: its texture's size)
 		///     button NAME[ disabled]    (enabled UIButton; "disabled" when it would ignore clicks)
 		///     input NAME: VALUE         (UIInput; a password as *)
 		///     toggle NAME: on|off       (UIToggle)
@@ -70,6 +71,8 @@ namespace UnityEngine.StandIn
 			if (Drawn(label)) lines.Add("  label " + name + ": " + (label.text ?? "").Replace("\n", "\\n"));
 			UISprite sprite = go.GetComponent<UISprite>();
 			if (Drawn(sprite)) lines.Add("  sprite " + name + ": " + sprite.spriteName);
+			UITexture texture = go.GetComponent<UITexture>();
+			if (Drawn(texture)) lines.Add("  texture " + name + ": " + (texture.mainTexture == null ? "none" : texture.mainTexture.width + "x" + texture.mainTexture.height));
 			UIButton button = go.GetComponent<UIButton>();
 			if (button != null && button.enabled) lines.Add("  button " + name + (button.isEnabled ? "" : " disabled"));
 			UIInput input = go.GetComponent<UIInput>();

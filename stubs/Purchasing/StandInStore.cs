@@ -12,6 +12,7 @@ namespace UnityEngine.Purchasing
 		/// <summary>Price of every product in the stand-in store, in CurrencyCode.</summary>
 		public const decimal Price = 0.99m;
 		public const string CurrencyCode = "USD";
+		public const float PaymentSheetSeconds = 1f;
 
 		private static StandInStore current;
 
@@ -48,7 +49,7 @@ namespace UnityEngine.Purchasing
 				store.pending.Enqueue(() => listener.OnInitialized(store, store));
 		}
 
-		/// <summary>Nobody pays here: the purchase is answered on a later frame with OnPurchaseFailed.</summary>
+		/// <summary>Nobody pays here: the purchase is answered with OnPurchaseFailed once the payment sheet closes.</summary>
 		public void InitiatePurchase(Product product)
 		{
 			if (product == null)
@@ -62,14 +63,18 @@ namespace UnityEngine.Purchasing
 			PurchaseFailureReason reason = product.availableToPurchase
 				? PurchaseFailureReason.PaymentDeclined
 				: PurchaseFailureReason.ProductUnavailable;
-			pending.Enqueue(() =>
-			{
-				// A purchase that a test completed meanwhile is not failed afterwards.
-				if (purchasing != product)
-					return;
-				purchasing = null;
-				listener.OnPurchaseFailed(product, reason);
-			});
+			StartCoroutine(Decline(product, reason));
+		}
+
+		/// <summary>The payment sheet is up for PaymentSheetSeconds, then the purchase is declined.</summary>
+		private System.Collections.IEnumerator Decline(Product product, PurchaseFailureReason reason)
+		{
+			yield return new WaitForSeconds(PaymentSheetSeconds);
+			// A purchase that a test completed meanwhile is not failed afterwards.
+			if (purchasing != product)
+				yield break;
+			purchasing = null;
+			listener.OnPurchaseFailed(product, reason);
 		}
 
 		/// <summary>

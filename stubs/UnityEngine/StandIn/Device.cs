@@ -31,6 +31,8 @@ namespace UnityEngine.StandIn
 		private static readonly Stopwatch clock = Stopwatch.StartNew();
 		private static double lastFrameTime;
 		private static bool hooked;
+		// How the phone is held once it has been turned (null: as the screen is).
+		private static bool? devicePortrait;
 
 		// Runs one command line and returns its text output (empty for most commands).
 		public static string Execute(string commandLine)
@@ -65,7 +67,8 @@ namespace UnityEngine.StandIn
 					case "back":
 						return Play(new List<FrameInput> { new FrameInput { keys = new[] { KeyCode.Escape } } });
 					case "rotate":
-						Screen.SetResolution(Screen.height, Screen.width, true);
+						devicePortrait = !(devicePortrait ?? Screen.height > Screen.width);
+						FollowDevice();
 						return Settle();
 					case "wait":
 						if (n == null || n.Length != 1 || n[0] < 0f) break;
@@ -162,6 +165,25 @@ namespace UnityEngine.StandIn
 				next.fingers[i].deltaTime = deltaTime;
 			}
 			Input.SetFrame(next.fingers, next.keys);
+			FollowDevice();
+		}
+
+		// Like a phone, the screen turns to the way the device is held only when the game allows that
+		// orientation (Screen.autorotateTo*); a locked screen follows once it is unlocked.
+		private static void FollowDevice()
+		{
+			bool portrait = Screen.height > Screen.width;
+			if (devicePortrait == null || devicePortrait == portrait)
+			{
+				return;
+			}
+			bool allowed = portrait
+				? Screen.autorotateToLandscapeLeft || Screen.autorotateToLandscapeRight
+				: Screen.autorotateToPortrait || Screen.autorotateToPortraitUpsideDown;
+			if (allowed)
+			{
+				Screen.SetResolution(Screen.height, Screen.width, true);
+			}
 		}
 
 		// Runs frames until every planned frame has been fed, then lets the effect land.
