@@ -388,6 +388,8 @@ public class PlayTests
 			string screen = WaitFor(game, s => s.Contains("window GameCanceled"));
 			Assert.Contains("label Title: Time is up", screen);
 			Assert.Contains("label YourTime: Your time: 00 h 00 min 03 s", screen);
+			Assert.DoesNotContain("window GameCanceled", screen = After(game, "click Replay"));
+			Assert.Equal(36, BoardTile.Parse(screen).Count);
 		}
 	}
 

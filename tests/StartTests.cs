@@ -7,28 +7,32 @@ public class StartTests
 {
 	/// <summary>
 	/// Removes free matching pairs (nothing above, one side open, by the layout's neighbour lists) until
-	/// the board is empty, depth first.
+	/// the board is empty, depth first, remembering the dead ends.
 	/// </summary>
-	static bool Solve(List<Tile> left, HashSet<Tile> gone, ref int budget)
+	static bool Solve(List<Tile> all, HashSet<Tile> gone, HashSet<string> dead)
 	{
-		if (left.Count == 0)
+		if (gone.Count == all.Count)
 		{
 			return true;
 		}
+		string key = string.Concat(all.Select(t => gone.Contains(t) ? '1' : '0'));
+		if (dead.Contains(key))
+		{
+			return false;
+		}
 		bool Free(Tile t) => t.UpNeis.All(gone.Contains) && (t.LeftNeis.All(gone.Contains) || t.RightNeis.All(gone.Contains));
-		var free = left.Where(Free).ToList();
+		var free = all.Where(t => !gone.Contains(t) && Free(t)).ToList();
 		for (int i = 0; i < free.Count; i++)
 		{
 			for (int j = i + 1; j < free.Count; j++)
 			{
-				if (free[i].Id != free[j].Id || --budget < 0)
+				if (free[i].Id != free[j].Id)
 				{
 					continue;
 				}
-				var rest = left.Where(t => t != free[i] && t != free[j]).ToList();
 				gone.Add(free[i]);
 				gone.Add(free[j]);
-				if (Solve(rest, gone, ref budget))
+				if (Solve(all, gone, dead))
 				{
 					return true;
 				}
@@ -36,6 +40,7 @@ public class StartTests
 				gone.Remove(free[j]);
 			}
 		}
+		dead.Add(key);
 		return false;
 	}
 
@@ -47,8 +52,7 @@ public class StartTests
 		{
 			layout.Tiles[tile.Index].Id = int.Parse(tile.Face);
 		}
-		int budget = 200000;
-		return Solve(layout.Tiles, new HashSet<Tile>(), ref budget);
+		return Solve(layout.Tiles, new HashSet<Tile>(), new HashSet<string>());
 	}
 
 	[Fact]
