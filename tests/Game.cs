@@ -58,6 +58,22 @@ public sealed class Game : IDisposable
 		return execute(command);
 	}
 
+	/// <summary>
+	/// Lets the game run until the command's output satisfies the condition (or the time is up) and returns
+	/// the last output, so a test waits for what it needs rather than for a fixed time.
+	/// </summary>
+	public string Until(string command, Func<string, bool> done, float seconds = 10f)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		string output = Do(command);
+		while (!done(output) && clock.Elapsed.TotalSeconds < seconds)
+		{
+			Do("wait 0.1");
+			output = Do(command);
+		}
+		return output;
+	}
+
 	public void Dispose()
 	{
 		if (!Type("Stubs", "UnityEngine.StandIn.Player").GetProperty("QuitRequested").GetValue(null).Equals(true))

@@ -250,7 +250,7 @@ public class GameRoomTests
 			Assert.Contains("label Title: Login failed", Window(Until(game, Popup), "ErrorPopup"));
 			Do(game, "click Continue", "type Password secret1", "click SignIn");
 			Until(game, "label WinPercentage: 50%");
-			string screen = game.Do("wait 0.4") + game.Do("screen");
+			string screen = game.Until("screen", o => o.Contains("texture MyAvatar: 16x16") && !o.Contains("window Login"));
 			Assert.DoesNotContain("window Login", screen);
 			Assert.Contains("texture MyAvatar: 16x16", Window(screen, "GameInterface_l"));
 			string account = Window(screen, "Account");

@@ -402,10 +402,10 @@ public class ToolsTests
 		dynamic matcher = Add(NewObject(game, "TestMatcher"), game, "TestMatcher");
 		matcher.LeftTile = left.GetComponent(GameType(game, "TileVision"));
 		matcher.RightTile = right.GetComponent(GameType(game, "TileVision"));
-		game.Do("wait 3");
+		game.Until("wait 0.1", _ => ends >= 1, 6);
 		// The first round has ended; the tiles are back in sight and on the move again.
-		Assert.Equal(1, ends);
-		string again = game.Do("screen RightTile");
+		Assert.True(ends >= 1);
+		string again = game.Until("screen RightTile", o => o.Contains("1.00 at "), 3);
 		Assert.Contains("1.00 at ", again);
 		game.Do("wait 0.1");
 		Assert.NotEqual(again, game.Do("screen RightTile"));

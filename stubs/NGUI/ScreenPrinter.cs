@@ -45,12 +45,14 @@ namespace UnityEngine.StandIn
 					Walk(w.transform, lines);
 				}
 			}
+			Dictionary<int, Camera> cameras = new Dictionary<int, Camera>();
 			foreach (tk2dBaseSprite s in tk2dBaseSprite.live.ToArray())
 			{
 				if (s == null || !s.enabled || !s.gameObject.activeInHierarchy || NGUITools.FindInParents<UIRoot>(s.gameObject) != null) continue;
 				tk2dClippedSprite clipped = s as tk2dClippedSprite;
 				if (clipped != null && (clipped.ClipRect.width <= 0f || clipped.ClipRect.height <= 0f)) continue;
-				Camera cam = NGUITools.FindCameraForLayer(s.gameObject.layer);
+				if (!cameras.TryGetValue(s.gameObject.layer, out Camera cam))
+					cameras[s.gameObject.layer] = cam = NGUITools.FindCameraForLayer(s.gameObject.layer);
 				if (cam == null) continue;
 				Vector3 p = cam.WorldToScreenPoint(s.transform.position);
 				Color c = s.color;
