@@ -415,7 +415,7 @@ public class PlayTests
 	public void ErrorPopupsShowLocalizedTextsOneAtATimeAndCloseOnContinue()
 	{
 		using var game = new Game(withServer: false);
-		string screen = WaitFor(game, s => s.Contains("window ErrorPopup"));
+		string screen = WaitFor(game, s => s.Contains("label Title: Error\n"));
 		Assert.Contains("label Title: Error\n", screen);
 		Assert.Contains("label Message: Something went wrong. Please try again later.", screen);
 		Tap(game, 0);
@@ -427,7 +427,7 @@ public class PlayTests
 		Assert.Single(Regex.Matches(After(game), "window ErrorPopup"));
 		Assert.DoesNotContain("ErrorPopup", After(game, "click Continue"));
 		showError.Invoke(null, new[] { timeout });
-		Assert.Contains("label Title: No answer", After(game));
+		Assert.Contains("label Title: No answer", game.Until("screen", s => s.Contains("label Title: No answer")));
 		// Every type has its own texts.
 		Type type = game.Type("Mahjong", "ErrorStarter+ErrorPopupType");
 		foreach (object value in Enum.GetValues(type))
