@@ -103,3 +103,18 @@ public record BoardTile(int Index, string Face, string Color, int X, int Y)
 		return tiles;
 	}
 }
+
+/// <summary>
+/// The current player's saved game state in a data folder, read through the game's own classes.
+/// </summary>
+public static class SavedGame
+{
+	public const string StatePath = "Players/Player/GameState.dat";
+
+	public static CurrentGameState Load(string data)
+	{
+		var state = new CurrentGameState();
+		Xunit.Assert.True(state.LoadFromFile(Path.Combine(data, StatePath), true));
+		return state;
+	}
+}

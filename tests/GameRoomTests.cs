@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using GameRoomServerStandIn;
 using Xunit;
+using static SavedGame;
 
 /// <summary>
 /// The online game room: each test runs the program against a game room server stand-in of its own (a known
@@ -16,7 +17,6 @@ using Xunit;
 /// </summary>
 public class GameRoomTests
 {
-	const string StatePath = "Players/Player/GameState.dat";
 	static readonly HttpClient http = new HttpClient();
 
 	/// <summary>A fresh server; Calls posts a form to one of its web methods, Log collects its request lines.</summary>
@@ -135,13 +135,6 @@ public class GameRoomTests
 		}
 		state.SaveToFile(Path.Combine(data, StatePath));
 		return data;
-	}
-
-	static CurrentGameState Load(string data)
-	{
-		var state = new CurrentGameState();
-		Assert.True(state.LoadFromFile(Path.Combine(data, StatePath), true));
-		return state;
 	}
 
 	static PlayerInfoModel SavedPlayer(string data)

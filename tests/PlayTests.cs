@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static SavedGame;
 
 /// <summary>
 /// Playing a game. Boards are prepared as a saved game (through the game's own classes, in a fresh data
@@ -13,7 +14,6 @@ using Xunit;
 /// </summary>
 public class PlayTests
 {
-	const string StatePath = "Players/Player/GameState.dat";
 	const string Grey = "0.68,0.68,0.68";
 
 	static readonly Layout Bridge = DealBridge();
@@ -55,13 +55,6 @@ public class PlayTests
 		Directory.CreateDirectory(Path.Combine(data, Path.GetDirectoryName(StatePath)));
 		state.SaveToFile(Path.Combine(data, StatePath));
 		return data;
-	}
-
-	static CurrentGameState Load(string data)
-	{
-		var state = new CurrentGameState();
-		Assert.True(state.LoadFromFile(Path.Combine(data, StatePath), true));
-		return state;
 	}
 
 	static PlayerInfoModel SavedPlayer(string data) => Load(data).DynamicDataRoot.Find<PlayerInfoModel>(PlayerController.PlayerInfoPath);

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class LTDescr
 {
-	internal enum Kind { Value, Vector, Colour, Move, MoveLocal, Path, Scale, Delay }
+	internal enum Kind { Value, Vector, Colour, MoveLocal, Path, Delay }
 
 	public readonly int id;
 	internal readonly GameObject target;
@@ -16,7 +16,7 @@ public class LTDescr
 	internal bool useEstimatedTime;
 	internal bool cancelled;
 
-	float time, delay, passed;
+	float time, passed;
 	int direction = 1;
 	LeanTweenType ease = LeanTweenType.linear;
 	bool looping, pingPong, started;
@@ -50,12 +50,6 @@ public class LTDescr
 	public LTDescr setEase(LeanTweenType easeType)
 	{
 		ease = easeType;
-		return this;
-	}
-
-	public LTDescr setDelay(float delay)
-	{
-		this.delay = delay;
 		return this;
 	}
 
@@ -123,18 +117,11 @@ public class LTDescr
 	/// <summary>Moves the tween on by dt seconds; true when it has finished.</summary>
 	internal bool Advance(float dt)
 	{
-		if (delay > 0f)
-		{
-			delay -= dt;
-			return false;
-		}
 		if (!started)
 		{
 			started = true;
 			// Transform tweens start from where the object is when the tween begins.
 			if (kind == Kind.MoveLocal) from = target.transform.localPosition;
-			else if (kind == Kind.Move) from = target.transform.position;
-			else if (kind == Kind.Scale) from = target.transform.localScale;
 		}
 		passed += dt * direction;
 		bool legEnd = direction > 0 ? passed >= time : passed <= 0f;
@@ -171,17 +158,11 @@ public class LTDescr
 					onUpdateColor(new Color(fromColor.r + (toColor.r - fromColor.r) * r, fromColor.g + (toColor.g - fromColor.g) * r,
 						fromColor.b + (toColor.b - fromColor.b) * r, fromColor.a + (toColor.a - fromColor.a) * r));
 				break;
-			case Kind.Move:
-				target.transform.position = v;
-				break;
 			case Kind.MoveLocal:
 				target.transform.localPosition = v;
 				break;
 			case Kind.Path:
 				target.transform.localPosition = path.point(r);
-				break;
-			case Kind.Scale:
-				target.transform.localScale = v;
 				break;
 		}
 	}

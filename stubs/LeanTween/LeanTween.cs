@@ -78,13 +78,6 @@ public class LeanTween : MonoBehaviour
 		return d;
 	}
 
-	public static LTDescr move(GameObject gameObject, Vector3 to, float time)
-	{
-		LTDescr d = Add(gameObject, LTDescr.Kind.Move, time);
-		d.to = to;
-		return d;
-	}
-
 	public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
 	{
 		LTDescr d = Add(gameObject, LTDescr.Kind.MoveLocal, time);
@@ -97,13 +90,6 @@ public class LeanTween : MonoBehaviour
 	{
 		LTDescr d = Add(gameObject, LTDescr.Kind.Path, time);
 		d.path = to;
-		return d;
-	}
-
-	public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
-	{
-		LTDescr d = Add(gameObject, LTDescr.Kind.Scale, time);
-		d.to = to;
 		return d;
 	}
 
