@@ -325,6 +325,8 @@ public class CurrentGameState
 	protected virtual void Init(CurrentGameState src, bool onlyDynamic)
 	{
 		dynamicDataRoot = src.dynamicDataRoot;
+		// Clones handed out before belong to the replaced data; the next Save must not write them back.
+		cache.Clear();
 		Init(onlyDynamic);
 	}
 

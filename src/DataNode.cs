@@ -261,15 +261,15 @@ public class DataNode : EditableNode, ICloneable, IModelLinksProvider
 	// Вытащить родительскую модуль нужного иерархического уровня по текущему родителю
 	public DataNode GetParent(int stage)
 	{
-		// Stage counts leading path segments including the root. For "R.A.B", stage 2 builds
-		// "R.A", and the lookup starts from the root, so the root segment is searched as a child
-		// of the root.
+		// Stage counts leading path segments including the root. For "R.A.B", stage 2 means
+		// "R.A"; the lookup starts from the root, so the root segment is left out of the path
+		// searched ("A"), and a stage of one or less gives the root itself.
 		var path = this.GetFullPath(true);
 
 		string[] pathPieces = path.Split('.');
 
 		string parentPath = string.Empty;
-		for (int i = 0; i < stage; i++)
+		for (int i = 1; i < stage; i++)
 		{
 			if (i < pathPieces.Length)
 				parentPath += pathPieces[i] + ".";
@@ -280,7 +280,8 @@ public class DataNode : EditableNode, ICloneable, IModelLinksProvider
 			parentPath = parentPath.Remove(parentPath.Length-1);
 		}
 
-		return GetRoot().Find(parentPath);
+		var root = GetRoot() ?? this;
+		return parentPath.Length > 0 ? root.Find(parentPath) : root;
 	}
 	#endregion
 
@@ -465,8 +466,9 @@ public class DataNode : EditableNode, ICloneable, IModelLinksProvider
 	public T GetSafeDynamicModelData<T>(string dataTypeName, Func<T> allocator) where T : class
 	{
 		// Allocates only when nothing of type T is stored. If the stored value is of another type,
-		// it is removed and the method recurses; an allocator returning null or a wrong type, or a
-		// missing storage, makes this recurse without end.
+		// it is removed and the method recurses once to allocate anew; when nothing was stored
+		// before (no storage, or an allocator giving null or a wrong type) null is returned.
+		var storedBefore = AttachedDynamicData != null && AttachedDynamicData.ContainsDataType(dataTypeName);
 		if (GetDynamicModelData<T>(dataTypeName) == null && allocator != null)
 		{
 			AddDynamicModel(dataTypeName, allocator());
@@ -477,7 +479,7 @@ public class DataNode : EditableNode, ICloneable, IModelLinksProvider
 		if (result == null)
 		{
 			RemoveDynamicModelData(dataTypeName);
-			return GetSafeDynamicModelData(dataTypeName, allocator);
+			return storedBefore ? GetSafeDynamicModelData(dataTypeName, allocator) : null;
 		}
 
 		return result;

@@ -1027,8 +1027,9 @@ public class GameRoom : MonoBehaviourExSingleton<GameRoom>
         OnCreateNewGamerSessionFail -= ReconnectSessionFail;
         // If the player has a stored email, the new session is logged in again before the pending
         // action runs, so actions that need a logged-in session see one. Social-network-only
-        // players skip this and run the action on an unlogged session.
-        if (PlayerController.Instance.PlayerInfo.Email != String.Empty)
+        // players skip this and run the action on an unlogged session, and so does a pending
+        // login, which signs in with the credentials it was given.
+        if (PlayerController.Instance.PlayerInfo.Email != String.Empty && curAction != (System.Action)LoginStandart)
         {
             OnLoginSuccess += ReconnectLoginSuccess;
             OnLoginFail += ReconnectLoginFail;
@@ -1041,7 +1042,8 @@ public class GameRoom : MonoBehaviourExSingleton<GameRoom>
     {
         OnCreateNewGamerSessionSuccess -= ReconnectSessionSuccess;
         OnCreateNewGamerSessionFail -= ReconnectSessionFail;
-        curFailAction(reason);
+        // The fail action is the caller's event as it was subscribed then, which may be empty.
+        if (curFailAction != null) curFailAction(reason);
     }
 
     void ReconnectLoginSuccess()
@@ -1055,7 +1057,7 @@ public class GameRoom : MonoBehaviourExSingleton<GameRoom>
     { 
         OnLoginSuccess -= ReconnectLoginSuccess;
         OnLoginFail -= ReconnectLoginFail;
-        curFailAction(reason);
+        if (curFailAction != null) curFailAction(reason);
     }
     #endregion Reconnection
 

@@ -704,13 +704,13 @@ public class InputManager : MonoBehaviour, ICoreManager
 							
 							isHittedFirst = true;
 							isHittedAnything = true;
-							currentTouchHitCamera.Add(CurrentFingerID, current);
+							currentTouchHitCamera[CurrentFingerID] = current;
 						}
 						
 						// isHittedFirst is set only on a hit that passes the filter, so this stops
 						// the search at the first such camera of the current layer; later layers
-						// are still searched, and a later hit for the same finger would throw on
-						// the duplicate key in currentTouchHitCamera.Add.
+						// are still searched, and a later hit for the same finger replaces the
+						// camera recorded in currentTouchHitCamera.
 						if (isHittedFirst)
 						{
 							isHittedFirst = false;
@@ -1163,13 +1163,10 @@ public class InputManager : MonoBehaviour, ICoreManager
 			{
 				return true;
 			}
-			
-			// With one touch this can only be reached while the touch is still down, so a mouse
-			// release counts only then; with no touch it is always false.
-			return Input.GetMouseButtonUp(0);
-		} else {
-			return false;
 		}
+		
+		// As in TouchHereDown, the mouse counts too, with or without touches.
+		return Input.GetMouseButtonUp(0);
 	}
 	
 	private void OnDestroy()

@@ -236,7 +236,8 @@ public class InstancesManager : MonoBehaviour
     private void Awake()
     {
         name = objName;
-        if (Application.isPlaying)
+        // The logger is shared: a second copy of the manager keeps the running one.
+        if (Application.isPlaying && logger == null)
         {
             logger = new LogThread();
             if (logger.StartLogging())

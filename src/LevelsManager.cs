@@ -159,7 +159,7 @@ public class LevelsManager : MonoBehaviour, ICoreManager
     }
 
     /// <summary>
-    /// Ids are kept dense: removing a level clears the way targets that pointed at it to -1 and
+    /// Ids are kept dense: removing a level clears the level and group way targets that pointed at it to -1 and
     /// shifts every higher id down by one. For example, after removing id 2 from 0..4, ids 3 and 4
     /// become 2 and 3.
     /// </summary>
@@ -182,6 +182,11 @@ public class LevelsManager : MonoBehaviour, ICoreManager
         {
             if (Groups[index].Levels.Contains(byId.id))
                 Groups[index].Levels.Remove(byId.id);
+            for (int index2 = 0; index2 < Groups[index].Ways.Count; ++index2)
+            {
+                if (Groups[index].Ways[index2].levelID == byId.id)
+                    Groups[index].Ways[index2].levelID = -1;
+            }
         }
         this.Levels.Remove(byId);
         // The level is removed before ids shift, so a later level can take its old id without ever

@@ -34,8 +34,9 @@ public class LoadLayoutView : MahjongViewController, IBackButtonProcessor {
         layerListModel = CurrentGameState.Instance.GetModel<LayerListModel>("Layers.LayerListModel");
 
         selected = 0;
-        // Starts on the first layout that has a save; with no saves nothing is selected and the
-        // arrows keep their prefab state.
+        selectedLine = -1;
+        // Starts on the first layout that has a save; with no saves nothing is selected (no line,
+        // so Load loads nothing) and the arrows keep their prefab state.
         while (selected < layerListModel.layerNames.Count) {
             if (CanSelect(selected)) {
                 Select(selected);

@@ -89,7 +89,7 @@ public class OrthoCameraZoomer : CameraZoomer
 		else
 		{
 			// This is the world shift of the area centre per unit of ortho change; ApplyZoom
-			// scales it by the size delta to keep that centre steady.
+			// moves the camera back by it times the signed size delta to keep that centre steady.
 			centerOfZoomShift = new Vector3((vector2.x - vector.x) / (orthoTarget - orthoSource), (vector2.y - vector.y) / (orthoTarget - orthoSource), 0f);
 		}
 		OnStartMove += OrthoCameraZoomer_OnStartMove;
@@ -228,7 +228,7 @@ public class OrthoCameraZoomer : CameraZoomer
 			}
 			else
 			{
-				vector5 += new Vector3(vector4.x, vector4.y, 0f) + centerOfZoomShift * Mathf.Abs(num);
+				vector5 += new Vector3(vector4.x, vector4.y, 0f) - centerOfZoomShift * num;
 			}
 			ClampCameraPosition(vector5);
 			// For example, source 10 and current 5 gives a zoom of 200.

@@ -39,7 +39,7 @@ public class PlayerController : Singleton<PlayerController>
 			var model = state.GetModel<PlayerInfoModel>(PlayerInfoPath);
 			if (model == null)
 			{
-				// Compare reads OpponentInfo, so the stored default must already have one.
+				// A clone always has an OpponentInfo, so the stored default gets one and equals its clone.
 				var defaults = new PlayerInfoModel();
 				defaults.OpponentInfo = new LeaderBoardInfo();
 				state.DynamicDataRoot.AddNode(PlayerGroupPath, defaults);

@@ -270,7 +270,7 @@ public class PlayerInfoModel : DataNode, IModelLink
                 && HintsCount == player.HintsCount
                 && UserID == player.UserID
                 && RevengeMode == player.RevengeMode
-                && OpponentInfo.Equals(player.OpponentInfo)
+                && (OpponentInfo == null ? player.OpponentInfo == null : OpponentInfo.Equals(player.OpponentInfo))
                 && UnlockedVersion == player.UnlockedVersion
                 && CurrentBackground == player.CurrentBackground
                 && CurrentEffect == player.CurrentEffect

@@ -129,9 +129,8 @@ public class RegistrationView : MahjongViewController, IBackButtonProcessor
 			return false;
 		}
 
-		// The pattern is case-sensitive as written, so uppercase letters in the email are not
-		// matched by the [0-9a-z] classes.
-		if (!Regex.IsMatch(Email.text, @"^(?(\"")(\"".+?(?<!\\)\""@)|(([0-9a-z]((\.(?!\.))|[-!#\$%&'\*\+/=\?\^`\{\}\|~\w])*)(?<=[0-9a-z])@))(?(\[)(\[(\d{1,3}\.){3}\d{1,3}\])|(([0-9a-z][-\w]*[0-9a-z]*\.)+[a-z0-9][\-a-z0-9]{0,22}[a-z0-9]))$"))
+		// Matched ignoring case, so uppercase letters in the email meet the [0-9a-z] classes.
+		if (!Regex.IsMatch(Email.text, @"^(?(\"")(\"".+?(?<!\\)\""@)|(([0-9a-z]((\.(?!\.))|[-!#\$%&'\*\+/=\?\^`\{\}\|~\w])*)(?<=[0-9a-z])@))(?(\[)(\[(\d{1,3}\.){3}\d{1,3}\])|(([0-9a-z][-\w]*[0-9a-z]*\.)+[a-z0-9][\-a-z0-9]{0,22}[a-z0-9]))$", RegexOptions.IgnoreCase))
 		{
 			InstancesManager.WindowsManager.CreateWindow<ErrorView>(new ErrorStarter(ErrorStarter.ErrorPopupType.RegistrationEmailWrongError)).View.Show();
 			return false;

@@ -29,9 +29,9 @@ public class RestorePasswordView : MahjongViewController, IBackButtonProcessor
 
 	public void OnSendPasswordClick()
 	{
-	    // The same email pattern as in RegistrationView, split across two strings.
+	    // The same email pattern as in RegistrationView, split across two strings, also ignoring case.
 	    if (!Regex.IsMatch(EmailLabel.text, @"^(?(\"")(\"".+?(?<!\\)\""@)|(([0-9a-z]((\.(?!\.))|[-!#\$%&'\*\+/=\?\^`\{\}\|~\w])*)(?<=[0-9a-z])@))"
-                                            + @"(?(\[)(\[(\d{1,3}\.){3}\d{1,3}\])|(([0-9a-z][-\w]*[0-9a-z]*\.)+[a-z0-9][\-a-z0-9]{0,22}[a-z0-9]))$"))
+                                            + @"(?(\[)(\[(\d{1,3}\.){3}\d{1,3}\])|(([0-9a-z][-\w]*[0-9a-z]*\.)+[a-z0-9][\-a-z0-9]{0,22}[a-z0-9]))$", RegexOptions.IgnoreCase))
 	    {
 	        InstancesManager.WindowsManager.CreateWindow<ErrorView>(new ErrorStarter(ErrorStarter.ErrorPopupType.RestoreEmailWrongError)).View.Show();
 	        return;

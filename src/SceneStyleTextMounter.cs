@@ -71,7 +71,7 @@ public class SceneStyleTextMounter : BaseLocalization
 				textMesh.font = locFont.UseFont(textMesh.gameObject);
 				textMesh.fontStyle = locStyle.fontStyle;
 				textMesh.fontSize = (int)(locStyle.size * Platformer.CurRetinaScale);
-				if (SceneCamera.orthographic)
+				if (curCamera.orthographic)
 				{
 					textMesh.characterSize = 10.0f / Platformer.CurRetinaScale;
 				}

@@ -891,24 +891,31 @@ public class SocialManager : MonoBehaviour, ICoreManager
 	public void Answer(List<GiftRequest> requests, string text, string title, Action<List<Friend>,bool> OnSent)
 	{
 		List<GiftRequest> reqs = new List<GiftRequest>();
-		requests.ForEach(r=>{if (!r.IsAnswer) reqs.Add(r);});
+		// A request whose sender is not among the loaded friends is kept for a later answer.
+		requests.ForEach(r=>{if (!r.IsAnswer && this.GetFriend(r.FromUserID) != null) reqs.Add(r);});
 		if (reqs.Count == 0)
 			return;
 
 		List<Friend> recipients = new List<Friend>();
-		// A sender not in Friends adds a null recipient, and SendItem reading its ID then throws.
 		reqs.ForEach(r=>{recipients.Add(this.GetFriend(r.FromUserID));});
 		// All answers reuse the first request's payload, marked as an answer.
 		GiftRequestData data = reqs[0].Data.Clone() as GiftRequestData;
 		data.IsAnswer = true;
 
-		this.SendItem(recipients, data, text, title, OnSent);
-		// Requests are deleted locally and on the server right after sending, without waiting for
-		// the send result.
-		for (int i = 0; i < reqs.Count; i++)
+		// Requests are deleted locally and on the server only once the answer was sent, so a
+		// cancelled or failed send keeps them.
+		this.SendItem(recipients, data, text, title, (sentTo, sent) =>
 		{
-			this.DeleteGiftRequestItem(reqs[i]);
-		}
+			if (sent)
+			{
+				for (int i = 0; i < reqs.Count; i++)
+				{
+					this.DeleteGiftRequestItem(reqs[i]);
+				}
+			}
+			if (OnSent != null)
+				OnSent(sentTo, sent);
+		});
 	}
 
 	public void LoadAll()

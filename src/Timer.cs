@@ -439,7 +439,8 @@ public class Timer
 	{
 		DateTime minValue = new DateTime();
 		DateTime dateTime = new DateTime();
-		dateTime = minValue.AddSeconds(seconds);
+		// An Advance past zero leaves a slightly negative remaining time, shown as zero.
+		dateTime = minValue.AddSeconds(Mathf.Max(0f, seconds));
 		return dateTime.ToString(format);
 	}
 

@@ -16,13 +16,20 @@ public class TopListPartition
 
     public void OnLoadSuccess(ArrayList list)
     {
+        // Every pending page hears each leaderboard reply; one that starts at another position
+        // answers another page.
+        if (list.Count > 0 && (list[0] as LeaderBoardInfo).Position != startPos)
+        {
+            return;
+        }
+
         // Leaves the pending list whether or not any entries came back.
         view.topListPartitions.Remove(this);
 
-        // With no entries OnLoad is never raised and Clear is not called, so waiting rows stay
-        // subscribed.
+        // With no entries OnLoad is never raised; the handlers and waiting rows are still dropped.
         if (list.Count == 0)
         {
+            Clear();
             return;
         }
 

@@ -192,9 +192,8 @@ public class TopListView : MahjongViewController, IBackButtonProcessor
 		{
 			for (int i = 0; i < topListPartitions.Count; i++)
 			{
-				// Only the end of each page is compared, so this holds while pages are created in
-				// ascending order.
-				if (index < topListPartitions[i].startPos + topListPartitions[i].count)
+				// A row joins only the pending page whose range holds it.
+				if (index >= topListPartitions[i].startPos && index < topListPartitions[i].startPos + topListPartitions[i].count)
 				{
 					TopListLine line = go.GetComponent<TopListLine>();
 					line.Init(index, topListPartitions[i]);
@@ -349,7 +348,9 @@ public class TopListView : MahjongViewController, IBackButtonProcessor
 	private void OnAvatarLoad()
 	{
 		GameRoom.Instance.OnAvatarLoad -= OnAvatarLoad;
-		playerLeaderBoardInfo.Avatar = GameRoom.Instance.AvatarTexture;
+		// A layout switched to meanwhile may have no own entry.
+		if (playerLeaderBoardInfo != null)
+			playerLeaderBoardInfo.Avatar = GameRoom.Instance.AvatarTexture;
 	}
 
 	private void OnGetLeaderBoardFail(GameRoom.FailReason obj)

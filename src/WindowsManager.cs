@@ -528,7 +528,9 @@ public class WindowsManager : ICoreManager
 			{
 				nv = PreloadWindow(info, CurrentOrientation);
 			}
-			viewsToCopy.Add(new KeyValuePair<ViewController, string>(nv, parentName));
+			// No hidden copy is made when one for this orientation is there already.
+			if (nv != null)
+				viewsToCopy.Add(new KeyValuePair<ViewController, string>(nv, parentName));
 		}
 		
 		// Parents are assigned only after every window exists so that GetWindow finds the new

@@ -217,7 +217,8 @@ public class GameRoomTests
 		Assert.Contains("valid e-mail", Attempt("ConfirmPassword secret1", "Email newbie@example"));
 		Assert.Equal(sent, room.Log.Count);
 		Assert.Contains("e-mail is already registered", Attempt("Email taken@example.com"));
-		Assert.Contains("username is already taken", Attempt("Username taken", "Email newbie@example.com"));
+		// Case does not matter in an address.
+		Assert.Contains("username is already taken", Attempt("Username taken", "Email Newbie@example.com"));
 
 		Do(game, "type Username newbie", "click CreateAccount");
 		Until(game, "window RegistrationSuccessPopup");
@@ -277,8 +278,8 @@ public class GameRoomTests
 		}
 		Assert.Contains("label Title: Wrong e-mail", Send("rita@"));
 		Assert.Contains("could not be restored", Send("nobody@example.com"));
-		Assert.Contains("label Title: Information", Send("rita@example.com"));
-		Assert.Contains(room.Log, l => l.Contains("reminder would be mailed to rita@example.com"));
+		Assert.Contains("label Title: Information", Send("Rita@example.com"));
+		Assert.Contains(room.Log, l => l.Contains("reminder would be mailed to Rita@example.com"));
 		string screen = game.Do("screen window");
 		Assert.DoesNotContain("window RestorePassword", screen);
 		Assert.Contains("window Login", screen);
@@ -442,5 +443,23 @@ public class GameRoomTests
 		Type player = game.Type("Stubs", "UnityEngine.StandIn.Player");
 		player.GetProperty("InternetReachability").SetValue(null, Enum.ToObject(player.GetProperty("InternetReachability").PropertyType, 0));
 		Assert.Contains("label Title: Offline", Statistics());
+
+		// Offline with nobody to hear of it, a call fails quietly.
+		dynamic gameRoom = game.Type("Mahjong", "GameRoom").GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
+		gameRoom.GetStatistics();
+		Assert.DoesNotContain("NullReferenceException", game.Log.ToString());
+
+		// Back online, a login signs in with the credentials it was given, not with the remembered ones.
+		string SelfOf(string id) => Regex.Match(room.Call("GetSelfID", "gamerSessionID=" + id), @">(-?\d+)<").Groups[1].Value;
+		string gus = SelfOf(room.User("gus"));
+		player.GetProperty("InternetReachability").SetValue(null, Enum.ToObject(player.GetProperty("InternetReachability").PropertyType, 2));
+		Environment.SetEnvironmentVariable("WWW_HOST_MAP", $"gameroom.example=127.0.0.1:{room.Server.Port}");
+		gameRoom.Login("gus@example.com", "secret1");
+		string Signed() => SelfOf(Regex.Matches(game.Log.ToString(), @"OnCreateNewGamerSessionCompletedSuccess (\w+)").Last().Groups[1].Value);
+		for (var clock = System.Diagnostics.Stopwatch.StartNew(); Signed() != gus && clock.Elapsed.TotalSeconds < 10;)
+		{
+			game.Do("wait 0.1");
+		}
+		Assert.Equal(gus, Signed());
 	}
 }

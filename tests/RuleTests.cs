@@ -130,6 +130,9 @@ public class DataRuleTests
 		Assert.Same(model, root.Find<PlayerSettingsModel>("Settings.Player.PlayerSettings"));
 		Assert.Equal("Settings.Player.PlayerSettings", model.GetFullPath());
 		Assert.Same(root, model.GetRoot());
+		// A parent of a stage counts the root as the first segment; the root is its own parent.
+		Assert.Same(root.GetNode("Settings"), model.GetParent(2));
+		Assert.Same(root, root.GetParent(3));
 		Assert.Same(model, root.AddNode("Settings.Player", new PlayerSettingsModel()));
 
 		// SetNode replaces the node of that name, or adds it under its (new) group.
@@ -142,6 +145,9 @@ public class DataRuleTests
 		root.RemoveNode("Other.PlayerSettings");
 		Assert.Null(root.Find("Other.PlayerSettings"));
 		Assert.Null(model.Parent);
+
+		// Without an attachment storage nothing can be kept, so the safe getter gives nothing.
+		Assert.Null(model.GetSafeDynamicModelData("Hints", () => new object()));
 	}
 
 	[Fact]
@@ -157,6 +163,10 @@ public class DataRuleTests
 		clone.FirstFBLogReward = 4;
 		Assert.False(model.Compare(clone));
 		Assert.False(model.Compare((DataNode)model.Clone("Renamed")));
+
+		// A player model without a rival compares too.
+		Assert.True(new PlayerInfoModel().Compare(new PlayerInfoModel()));
+		Assert.False(new PlayerInfoModel().Compare(new PlayerInfoModel { OpponentInfo = new LeaderBoardInfo() }));
 	}
 
 	static CurrentGameState NewState()
@@ -194,6 +204,10 @@ public class DataRuleTests
 		state.SaveToFile(path);
 
 		var loaded = new CurrentGameState();
+		Assert.True(loaded.LoadFromFile(path, false));
+		Assert.Equal(5, loaded.GetModel<PlayerSettingsModel>(PlayerSettingsPath).FirstFBLogReward);
+		// Loading again drops the copies handed out before: the file's data is what is read and saved.
+		loaded.GetModel<PlayerSettingsModel>(PlayerSettingsPath).FirstFBLogReward = 6;
 		Assert.True(loaded.LoadFromFile(path, false));
 		Assert.Equal(5, loaded.GetModel<PlayerSettingsModel>(PlayerSettingsPath).FirstFBLogReward);
 		Assert.Equal(0, loaded.StaticDataRoot.Find<PlayerSettingsModel>(PlayerSettingsPath).FirstFBLogReward);
@@ -249,5 +263,7 @@ public class TimerRuleTests
 		Assert.True(ticks > pausedTicks && ticks >= 4, ticks + " ticks");
 		Assert.False(timer.Started);
 		Assert.Null(BaseGameController.Instance.GetTimer("RuleTimer"));
+		// The frame that finished it overshot zero; the remaining time shows as none.
+		Assert.Equal("00:00", timer.GetRemainingTimeStringUseFormat("mm:ss"));
 	}
 }

@@ -184,6 +184,17 @@ public class ServicesTests
 		Assert.NotNull(social.Me.Image);
 		social.CleanUp();
 		Assert.Null(ann.Image);
+
+		// A request from someone not among the friends is kept, and so is one whose answer was not sent.
+		Type giftRequest = game.Type("Mahjong", "SocialManager+GiftRequest");
+		social.Requests.Add((dynamic)Activator.CreateInstance(giftRequest, "10000000009", "10000000001", data, false));
+		social.Requests.Add((dynamic)Activator.CreateInstance(giftRequest, "10000000002", "10000000001", data, false));
+		game.Type("Stubs", "Facebook.Unity.FB").GetMethod("LogOut").Invoke(null, null);
+		var (unsent, onUnsent) = Got.For(type, "Answer", 3);
+		social.Answer(social.GetRequests(), "Here you are", "Hints", onUnsent);
+		Until(game, () => unsent.Calls.Count == 1);
+		Assert.False((bool)unsent.Calls.Single()[1]);
+		Assert.Equal(2, social.Requests.Count);
 	}
 
 	[Fact]

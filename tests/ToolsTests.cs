@@ -171,7 +171,12 @@ public class ToolsTests
 	public void WaysLoadLevelsBehindTheLoadingWindow()
 	{
 		using var game = new Game();
-		RegisterLevel(game, "LevelEditor");
+		// The level holds a copy of the manager of its own, which gives way to the running one.
+		CallStatic(game, "UnityEngine.StandIn.Player", "RegisterScene", "LevelEditor", (Action)(() =>
+		{
+			NewObject(game, "LevelEditorMarker");
+			Add(NewObject(game, "InstancesManager"), game, "InstancesManager");
+		}));
 		game.Do("wait 1");
 		dynamic levels = Static(game, "InstancesManager", "LevelsManager");
 		Type manager = GameType(game, "LevelsManager");
@@ -207,6 +212,12 @@ public class ToolsTests
 		Assert.NotNull(Find(game, "LevelEditorMarker"));
 		Assert.Equal("LevelEditor", (string)levels.CurLevel.name);
 		Assert.Equal(1, shownAndHidden);
+		// The log goes on once, as before: an entry is written a single time.
+		CallStatic(game, "UnityEngine.Debug", "Log", "Editor level is up");
+		Do(game, "pause", "resume");
+		string logs = string.Concat(Directory.GetFiles(Path.Combine(game.DataPath, "Logs")).Select(f =>
+			new StreamReader(new FileStream(f, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)).ReadToEnd()));
+		Assert.Single(logs.Split('\n'), l => l.Contains("Editor level is up"));
 
 		// And back the way it came: the Game level is built again around the saved board.
 		Assert.True(levels.GoByWay("#GoBack#"));
@@ -306,6 +317,13 @@ public class ToolsTests
 		dynamic captionText = Add(caption, game, "UnityEngine.TextMesh");
 		captionText.text = "Score";
 		Add(caption, game, "SceneStyleTextMounter").ID = "Style_Title";
+		// The same style on a text that a perspective camera of its own observes.
+		dynamic sign = NewObject(game, "Sign");
+		dynamic signText = Add(sign, game, "UnityEngine.TextMesh");
+		dynamic signMounter = Add(sign, game, "SceneStyleTextMounter");
+		signMounter.ID = "Style_Title";
+		signMounter.observeCamera = Add(NewObject(game, "Eye"), game, "UnityEngine.Camera");
+		signMounter.observeCamera.enabled = false;
 		// A 2D Toolkit text in the font of a tk2d style.
 		dynamic score = NewObject(game, "Score");
 		dynamic scoreText = Add(score, game, "tk2dTextMesh");
@@ -317,6 +335,8 @@ public class ToolsTests
 			((string)monthText.text, (string)monthText.font.name, (int)monthText.fontSize, monthText.fontStyle.ToString()));
 		Assert.Equal(("Score", "Default", (int)(32 * scale), "Bold"),
 			((string)captionText.text, (string)captionText.font.name, (int)captionText.fontSize, captionText.fontStyle.ToString()));
+		// The character size fits an orthographic observer only.
+		Assert.Equal((10f / scale, 1f), ((float)captionText.characterSize, (float)signText.characterSize));
 		Assert.Contains("tile Logo background_02", game.Do("screen Logo"));
 		Assert.Equal("Default_tk2d", (string)scoreText.font.name);
 
@@ -439,11 +459,12 @@ public class ToolsTests
 		var group = new LevelsManager.Group("Menus", levels.GenerateGroupID());
 		group.Levels.AddRange(new[] { 1, 2, 3 });
 		group.Ways.Add(Way("Home", 3));
+		group.Ways.Add(new LevelsManager.Way("Back", 9) { levelID = 2 });
 		levels.Groups.Add(group);
 
 		levels.RemoveLevel(2);
 		Assert.Equal(new[] { ("L0", 0), ("L1", 1), ("L3", 2) }, levels.Levels.Select(l => (l.GetName(), l.id)));
-		Assert.Equal(-1, levels.GetWayGlobal("ToL2").levelID);
+		Assert.Equal((-1, -1), (levels.GetWayGlobal("ToL2").levelID, group.GetWay("Back").levelID));
 		Assert.Equal((2, 1, 2), (levels.GetWayGlobal("ToL3").levelID, levels.GetWayGlobal("ToL1").levelID, group.GetWay("Home").levelID));
 		Assert.Equal(new[] { 1, 2 }, group.Levels);
 		// A group's ways belong to its levels only; way ids go on counting.
