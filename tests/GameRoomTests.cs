@@ -392,6 +392,33 @@ public class GameRoomTests
 	}
 
 	[Fact]
+	public void RowsAboveAFarOwnRankAskForTheirOwnPageWhileTheOwnPageIsPending()
+	{
+		using var room = new Room();
+		for (int i = 1; i <= 35; i++)
+		{
+			room.Call("CommitLeaderBoard", $"gameID=14&gamerSessionID={room.User("p" + i)}&DataString=1|{i * 10}");
+		}
+		using var game = Start(room);
+		Until(game, "OnCreateNewGamerSessionCompletedSuccess", true);
+		Do(game, "click Account", "wait 0.3", "click TopList");
+		Until(game, "window Login");
+		Do(game, "type Email p33@example.com", "type Password secret1", "click SignIn");
+		Until(game, "label Username: p5");
+		// The own page (ranks 31 to 40) is asked of a server that does not answer.
+		var silent = new TcpListener(IPAddress.Loopback, 0);
+		silent.Start();
+		Environment.SetEnvironmentVariable("WWW_HOST_MAP", $"gameroom.example=127.0.0.1:{((IPEndPoint)silent.LocalEndpoint).Port}");
+		game.Do("click MyPosition");
+		Environment.SetEnvironmentVariable("WWW_HOST_MAP", $"gameroom.example=127.0.0.1:{room.Server.Port}");
+		game.Do("drag 809 460 809 240");
+		string list = Window(Until(game, "label Username: p30"), "TopList");
+		// The answered page fills its own rows only.
+		Assert.Contains("label Num: 33\n  texture Avatar: none\n  label Username: ...", list);
+		silent.Stop();
+	}
+
+	[Fact]
 	public void CongratulationsAndGameCanceledShowTheBestTimeOfTheTopListWhenLoggedIn()
 	{
 		using var room = new Room();

@@ -123,7 +123,8 @@ public class ServicesTests
 			Assert.Contains("Facebook: initialized, app 1000000000000001, logged in", again.Log.ToString());
 			Click(again, "MyAvatar", "Logout", "Yes");
 			Until(again, () => Logged(again, "Facebook: logged out"));
-			Assert.Contains("button Login", again.Do("screen Login"));
+			// The game room's answer to the logout brings the login button back.
+			Until(again, () => again.Do("screen Login").Contains("button Login"));
 		}
 	}
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -6,42 +7,113 @@ using Xunit;
 public class StartTests
 {
 	/// <summary>
-	/// Removes free matching pairs (nothing above, one side open, by the layout's neighbour lists) until
-	/// the board is empty, depth first, remembering the dead ends.
+	/// Removes free matching pairs (nothing above, one side open, by the layout's neighbour lists) until the
+	/// board is empty, depth first, remembering the dead ends. A face whose tiles left are all free goes at once;
+	/// a tile whose face has no other tile left beside it (each lies above or under it) ends the branch; pairs
+	/// that cover more go first. A search past its budget of positions starts again with a larger one and
+	/// another order among equal pairs, keeping the dead ends, so no unlucky order runs for long.
 	/// </summary>
-	static bool Solve(List<Tile> all, HashSet<Tile> gone, HashSet<string> dead)
+	sealed class Solver
 	{
-		if (gone.Count == all.Count)
+		readonly int[][] up, left, right;
+		readonly int[] face, weight;
+		readonly bool[,] covers; // covers[a, b]: tile b lies under tile a, directly or not
+		readonly bool[] gone;
+		readonly HashSet<string> dead = new HashSet<string>();
+		readonly Random order = new Random(1);
+		int budget, positions;
+
+		public Solver(List<Tile> tiles)
 		{
-			return true;
-		}
-		string key = string.Concat(all.Select(t => gone.Contains(t) ? '1' : '0'));
-		if (dead.Contains(key))
-		{
-			return false;
-		}
-		bool Free(Tile t) => t.UpNeis.All(gone.Contains) && (t.LeftNeis.All(gone.Contains) || t.RightNeis.All(gone.Contains));
-		var free = all.Where(t => !gone.Contains(t) && Free(t)).ToList();
-		for (int i = 0; i < free.Count; i++)
-		{
-			for (int j = i + 1; j < free.Count; j++)
+			int[][] Indices(Func<Tile, List<Tile>> neighbours) => tiles.Select(t => neighbours(t).Select(n => tiles.IndexOf(n)).ToArray()).ToArray();
+			int n = tiles.Count;
+			up = Indices(t => t.UpNeis);
+			left = Indices(t => t.LeftNeis);
+			right = Indices(t => t.RightNeis);
+			face = tiles.Select(t => t.Id).ToArray();
+			gone = new bool[n];
+			covers = new bool[n, n];
+			for (int b = 0; b < n; b++)
 			{
-				if (free[i].Id != free[j].Id)
+				foreach (int a in up[b])
 				{
-					continue;
+					covers[a, b] = true;
 				}
-				gone.Add(free[i]);
-				gone.Add(free[j]);
-				if (Solve(all, gone, dead))
+			}
+			for (int k = 0; k < n; k++)
+			{
+				for (int a = 0; a < n; a++)
+				{
+					for (int b = 0; b < n; b++)
+					{
+						covers[a, b] |= covers[a, k] && covers[k, b];
+					}
+				}
+			}
+			weight = Enumerable.Range(0, n).Select(a => Enumerable.Range(0, n).Count(b => covers[a, b]) + left[a].Length + right[a].Length).ToArray();
+		}
+
+		public bool Solvable()
+		{
+			for (budget = 2000; ; budget = budget * 3 / 2)
+			{
+				positions = 0;
+				try
+				{
+					return Solve(gone.Length);
+				}
+				catch (OperationCanceledException)
+				{
+					Array.Clear(gone);
+				}
+			}
+		}
+
+		bool AllGone(int[] tiles) => tiles.All(t => gone[t]);
+
+		bool Solve(int remaining)
+		{
+			if (remaining == 0)
+			{
+				return true;
+			}
+			if (++positions > budget)
+			{
+				throw new OperationCanceledException();
+			}
+			string key = new string(gone.Select(g => g ? '1' : '0').ToArray());
+			if (dead.Contains(key))
+			{
+				return false;
+			}
+			var rest = Enumerable.Range(0, gone.Length).Where(t => !gone[t]).ToList();
+			if (rest.Any(t => !rest.Any(u => u != t && face[u] == face[t] && !covers[t, u] && !covers[u, t])))
+			{
+				dead.Add(key);
+				return false;
+			}
+			var free = rest.Where(t => AllGone(up[t]) && (AllGone(left[t]) || AllGone(right[t]))).ToList();
+			var whole = free.GroupBy(t => face[t]).FirstOrDefault(g => g.Count() == rest.Count(t => face[t] == g.Key) && g.Count() % 2 == 0);
+			var moves = whole != null ? new List<int[]> { whole.ToArray() } : free.SelectMany((a, i) => free.Skip(i + 1).Where(b => face[b] == face[a]).Select(b => new[] { a, b }))
+				.OrderByDescending(pair => weight[pair[0]] + weight[pair[1]] + order.Next(40)).ToList();
+			foreach (int[] move in moves)
+			{
+				foreach (int t in move)
+				{
+					gone[t] = true;
+				}
+				if (Solve(remaining - move.Length))
 				{
 					return true;
 				}
-				gone.Remove(free[i]);
-				gone.Remove(free[j]);
+				foreach (int t in move)
+				{
+					gone[t] = false;
+				}
 			}
+			dead.Add(key);
+			return false;
 		}
-		dead.Add(key);
-		return false;
 	}
 
 	static bool Solvable(string layoutName, List<BoardTile> faces)
@@ -52,7 +124,7 @@ public class StartTests
 		{
 			layout.Tiles[tile.Index].Id = int.Parse(tile.Face);
 		}
-		return Solve(layout.Tiles, new HashSet<Tile>(), new HashSet<string>());
+		return new Solver(layout.Tiles).Solvable();
 	}
 
 	[Fact]
