@@ -413,8 +413,10 @@ public class DataNode : EditableNode, ICloneable, IModelLinksProvider
 	{
 		if (NestedData.ContainsKey(node.Name))
 		{
-			// Replacing keeps the dictionary slot but does not set the new node's parent or clear
-			// the old one's.
+			// Replacing keeps the dictionary slot; the old node leaves this parent and the new one
+			// takes it.
+			NestedData[node.Name].parent = null;
+			node.parent = this;
 			NestedData[node.Name] = node;
 		}
 		else

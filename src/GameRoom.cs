@@ -1029,7 +1029,7 @@ public class GameRoom : MonoBehaviourExSingleton<GameRoom>
         // action runs, so actions that need a logged-in session see one. Social-network-only
         // players skip this and run the action on an unlogged session, and so does a pending
         // login, which signs in with the credentials it was given.
-        if (PlayerController.Instance.PlayerInfo.Email != String.Empty && curAction != (System.Action)LoginStandart)
+        if (PlayerController.Instance.PlayerInfo.Email != String.Empty && curAction != (System.Action)LoginStandart && curAction != (System.Action)LoginFacebook)
         {
             OnLoginSuccess += ReconnectLoginSuccess;
             OnLoginFail += ReconnectLoginFail;

@@ -429,7 +429,7 @@ public class InputManager : MonoBehaviour, ICoreManager
 			{
 				GameObject pressed = pressedObject[CurrentFingerID];
 				
-				if (!pressed.activeInHierarchy || (pressed.GetComponent<Collider>() != null && !pressed.GetComponent<Collider>().enabled))
+				if (pressed == null || !pressed.activeInHierarchy || (pressed.GetComponent<Collider>() != null && !pressed.GetComponent<Collider>().enabled))
 				{
 					pressedObjectsSet.Remove(pressed);
 					pressedObject.Remove(CurrentFingerID);

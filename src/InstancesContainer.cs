@@ -260,9 +260,9 @@ public class InstancesContainer
 
     protected void DestroyManager(ICoreManager manager)
     {
-        // Objects are destroyed only in player builds; in the editor only the reference is
-        // dropped.
-        if (manager is MonoBehaviour && !Application.isEditor)
+        // Objects are destroyed only while playing; in edit mode the manager is the prefab asset
+        // itself and only the reference is dropped.
+        if (manager is MonoBehaviour && Application.isPlaying)
         {
             MonoBehaviour.Destroy((manager as MonoBehaviour).gameObject);
         }

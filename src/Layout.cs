@@ -193,10 +193,12 @@ public class Layout
             // out-of-range layer throws here.
             layers[Tiles[i].Layer].Add(Tiles[i]);
                 
-            // Side neighbour lists are rebuilt from scratch, so they are cleared before any pair
-            // is linked.
+            // Neighbour lists are rebuilt from scratch, so they are cleared before any pair is
+            // linked.
             Tiles[i].RightNeis.Clear();
             Tiles[i].LeftNeis.Clear(); 
+            Tiles[i].UpNeis.Clear();
+            Tiles[i].DownNeis.Clear();
         }
 
         for (int l = 0; l < layersCount; l++)
@@ -229,8 +231,6 @@ public class Layout
             }
         }
        
-        // Up and down links are only ever added, never cleared, so calling this again on the same
-        // tiles adds duplicate entries.
         for (int l = 1; l < layersCount; l++)
         {
             for (int j = 0; j < layers[l].Count; j++)

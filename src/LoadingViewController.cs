@@ -82,6 +82,12 @@ public class LoadingViewController : MonoBehaviourEx
 
     protected virtual void WindowsManager_OnDeviceOrientationChanged() { }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        WindowsManager.OnDeviceOrientationChanged -= WindowsManager_OnDeviceOrientationChanged;
+    }
+
     protected UIPanel cachedPanel;
 
     public virtual void ShowLoading(LevelsManager.Level lvlToLoad)

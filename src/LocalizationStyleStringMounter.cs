@@ -14,13 +14,17 @@ public class LocalizationStyleStringMounter : MonoBehaviour
 	{
 		textMesh = GetComponent<tk2dTextMesh>();
 		
-		// With no current language yet, the text keeps its existing font.
+		// With no current language yet, or no tk2d style of that name, the text keeps its existing font.
 		if (InstancesManager.LocalizationManager.CurLocalization == null)
 		{
 			return;
 		}
 
 		Localizedtk2dStyle loc = InstancesManager.LocalizationManager.CurLocalization.GetItem(Style) as Localizedtk2dStyle;
+		if (loc == null)
+		{
+			return;
+		}
 		
 		tk2dFont font = loc.LocFont.LoadFont();
 		

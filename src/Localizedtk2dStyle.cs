@@ -33,7 +33,7 @@ public class Localizedtk2dStyle : LocalizedBaseStyle
 			var font = (locFont as Localizedtk2dFont).LoadFont();
 			if (font != null)
 			{
-				GameObject go = new GameObject(name);
+				GameObject go = new GameObject();
 
 				tk2dTextMesh tm = go.AddComponent<tk2dTextMesh>();
 				tm.font = font.data;
@@ -43,8 +43,8 @@ public class Localizedtk2dStyle : LocalizedBaseStyle
 				tm.Commit();
 				var xname = name;
 				var idx = 0;
-				// Appends 0, 1, 2… to the name until no existing object has it; the check runs
-				// before renaming.
+				// Appends 0, 1, 2… to the name until no other object has it; the new object is
+				// named only after the check.
 				while (GameObject.Find(xname) != null)
 				{
 					xname = name + (idx++);

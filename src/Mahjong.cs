@@ -241,6 +241,7 @@ public class Mahjong : MonoBehaviourExSingleton<Mahjong> {
     void OnCreateNewGamerSessionFail(GameRoom.FailReason obj)
     {
         GameRoom.Instance.OnCreateNewGamerSessionSuccess -= OnCreateNewGamerSessionSuccess;
+        GameRoom.Instance.OnCreateNewGamerSessionSuccess -= LoginAfterCreateNewSession;
         GameRoom.Instance.OnCreateNewGamerSessionFail -= OnCreateNewGamerSessionFail;
 
         InputHelper.HideActivityView();

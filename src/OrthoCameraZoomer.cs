@@ -247,8 +247,8 @@ public class OrthoCameraZoomer : CameraZoomer
 		cameraTransform.position = new Vector3(0f, 0f, position.z);
 		Vector3 vector = cachedCamera.ViewportToWorldPoint(Vector3.zero);
 		Vector3 vector2 = cachedCamera.ViewportToWorldPoint(Vector3.one);
-		float width = RightTopPoint.x - vector2.x + Mathf.Abs(LeftBottomPoint.x - vector.x);
-		float height = RightTopPoint.y - vector2.y + Mathf.Abs(LeftBottomPoint.y - vector.y);
+		float width = RightTopPoint.x - vector2.x - (LeftBottomPoint.x - vector.x);
+		float height = RightTopPoint.y - vector2.y - (LeftBottomPoint.y - vector.y);
 		moveArea = new Rect(LeftBottomPoint.x - vector.x, LeftBottomPoint.y - vector.y, width, height);
 		cameraTransform.position = position;
 	}

@@ -95,10 +95,10 @@ public class SceneLocalization : BaseLocalization
 					textMesh.text = locString.text;
 				}
 			}
-			else
-			{
-				Debug.LogError(ID + ", doesn't exist!");
-			}
+		}
+		else
+		{
+			Debug.LogError(ID + ", doesn't exist!");
 		}
 	}
 }

@@ -148,10 +148,8 @@ public class SocialManager : MonoBehaviour, ICoreManager
 						// Throws if the currency code has no entry in CurrencyDataTable.
 						this.CurrencyChar = LocalizationManager.CurrencyDataTable[this.CurrencyName];
 					}
-					if (curr.ContainsKey("usd_exchange"))
+					if (curr.ContainsKey("usd_exchange_inverse"))
 					{
-						// Checks for "usd_exchange" but reads "usd_exchange_inverse"; if only the
-						// first key is present, Convert.ToSingle gets null and yields 0.
 						this.CurrencyExchange = Convert.ToSingle(curr["usd_exchange_inverse"]);
 					}
 					if (curr.ContainsKey("currency_offset"))
@@ -236,15 +234,15 @@ public class SocialManager : MonoBehaviour, ICoreManager
 		}
 
 		/// <summary>
-		/// On failure tex is null, but the URL is still marked final, so later loads skip the API
-		/// lookup. The loading flag is cleared either way.
+		/// On failure tex is null. A failed API lookup hands back the Graph path itself, which is
+		/// not marked final, so a later load looks it up again. The loading flag is cleared either way.
 		/// </summary>
 		private void OnPictureLoaded(string url, Texture2D tex)
 		{
 			this.image = tex;
+			this.ImageURLIsFinal = this.ImageURLIsFinal || url != this.ImageURL;
 			// For API loads this stores the resolved image address in place of the Graph path.
 			this.ImageURL = url;
-			this.ImageURLIsFinal = true;
 			this.loading = false;
 
 			if (this.OnImageLoaded != null)

@@ -32,4 +32,10 @@ public class TestMatcher : MonoBehaviourEx
 			TileVision.ShowMatchAnimation(RightTile, LeftTile);
 		
 	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		TileVision.OnMatchEnd -= OnMatchEnd;
+	}
 }

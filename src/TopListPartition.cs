@@ -56,6 +56,7 @@ public class TopListPartition
 
     public void OnLoadFail(GameRoom.FailReason obj)
     {
+        view.topListPartitions.Remove(this);
         Mahjong.ShowError(obj);
         Clear();
     }

@@ -412,7 +412,7 @@ public class TopListView : MahjongViewController, IBackButtonProcessor
 
 	/// <summary>
 	/// GameRoom outlives this view, so every handler is removed to stop callbacks on a destroyed
-	/// object.
+	/// object; the activity view that a pending answer would have hidden is hidden here.
 	/// </summary>
 	protected override void OnDestroy()
 	{
@@ -423,8 +423,11 @@ public class TopListView : MahjongViewController, IBackButtonProcessor
 			GameRoom.Instance.OnGetMyLeaderBoardFail -= OnGetMyLeaderBoardFail;
 			GameRoom.Instance.OnGetLeaderBoardFail -= OnGetLeaderBoardFail;
 			GameRoom.Instance.OnGetLeaderBoardSuccess -= OnGetLeaderBoardSuccess;
+			GameRoom.Instance.OnGetQuantityPlayersFail -= OnGetQuantityPlayersFail;
+			GameRoom.Instance.OnGetQuantityPlayersSuccess -= OnGetQuantityPlayersSuccess;
 			GameRoom.Instance.OnAvatarLoad -= OnAvatarLoad;
 		}
+		InputHelper.HideActivityView();
 		for (int i = 0; i < topListPartitions.Count; i++)
 		{
 			topListPartitions[i].Clear();

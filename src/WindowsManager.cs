@@ -787,6 +787,7 @@ public class WindowsManager : ICoreManager
 			ViewController result = InstantiateView(prefab.GetPrefab(orientation));
 			result.TypeInfo = starter;
 			result.IsPreloaded = true;
+			result.Layout = GetWindowOrientation(result.gameObject);
 			result.gameObject.SetActive(false);
 			
 			loadedPrefabs[windowName].AddWnd(result);

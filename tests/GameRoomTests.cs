@@ -415,7 +415,28 @@ public class GameRoomTests
 		string list = Window(Until(game, "label Username: p30"), "TopList");
 		// The answered page fills its own rows only.
 		Assert.Contains("label Num: 33\n  texture Avatar: none\n  label Username: ...", list);
+
+		// The next layout's player count is asked of the silent server, and the list is closed meanwhile: the
+		// activity view goes with it, and the late failure is no longer the list's to show.
+		int Sent(string method) => Regex.Matches(game.Log.ToString(), "^" + method + "$", RegexOptions.Multiline).Count;
+		int pages = Sent("GetLeaderBoard"), counts = Sent("GetQuantityPlayers");
+		Action route = () => Environment.SetEnvironmentVariable("WWW_HOST_MAP", "gameroom.example=127.0.0.1:" +
+			(Sent("GetLeaderBoard") > pages && Sent("GetQuantityPlayers") == counts ? ((IPEndPoint)silent.LocalEndpoint).Port : room.Server.Port));
+		EventInfo afterFrame = game.Type("Stubs", "UnityEngine.StandIn.Player").GetEvent("AfterFrame");
+		afterFrame.AddEventHandler(null, route);
+		game.Do("click Right");
+		for (int i = 0; i < 100 && Sent("GetQuantityPlayers") == counts; i++)
+		{
+			game.Do("wait 0.05");
+		}
+		afterFrame.RemoveEventHandler(null, route);
+		route();
+		Do(game, "back", "wait 0.5");
 		silent.Stop();
+		Until(game, "OnGetQuantityPlayersFailCallback", true);
+		string screen = game.Do("wait 0.3") + game.Do("screen");
+		Assert.DoesNotContain("window ErrorPopup", screen);
+		Assert.DoesNotContain("window ActivityView", screen);
 	}
 
 	[Fact]

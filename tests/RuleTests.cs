@@ -139,12 +139,15 @@ public class DataRuleTests
 		var replacement = new PlayerSettingsModel { FirstFBLogReward = 9 };
 		root.SetNode("Settings.Player.PlayerSettings", replacement);
 		Assert.Same(replacement, root.Find("Settings.Player.PlayerSettings"));
+		Assert.Equal("Settings.Player.PlayerSettings", replacement.GetFullPath());
 		root.SetNode("Other.PlayerSettings", model);
 		Assert.Same(model, root.Find("Other.PlayerSettings"));
 
 		root.RemoveNode("Other.PlayerSettings");
 		Assert.Null(root.Find("Other.PlayerSettings"));
 		Assert.Null(model.Parent);
+		root.RemoveNode("Settings.Player.PlayerSettings");
+		Assert.Null(root.Find("Settings.Player.PlayerSettings"));
 
 		// Without an attachment storage nothing can be kept, so the safe getter gives nothing.
 		Assert.Null(model.GetSafeDynamicModelData("Hints", () => new object()));

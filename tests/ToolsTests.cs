@@ -121,6 +121,14 @@ public class ToolsTests
 			// A new game (after cancelling this one) deals at the whole-board view.
 			Do(again, "click NewGame", "wait 0.5", "click Yes", "wait 0.5", "click Replay", "wait 0.5");
 			Assert.Equal(whole.X, TileAt(again, 0).X);
+
+			// Bounds of twice the view's size that start at zero hold the view too: it pans to their right edge.
+			dynamic zoomer = Static(again, "CameraZoomer", "Instance");
+			float width = zoomer.RightTopPoint.x - zoomer.LeftBottomPoint.x, height = zoomer.RightTopPoint.y - zoomer.LeftBottomPoint.y;
+			zoomer.boardBounds = (dynamic)Activator.CreateInstance(GameType(again, "UnityEngine.Rect"), 0f, 0f, 2 * width, 2 * height);
+			zoomer.PostInit(false);
+			Do(again, "drag 1260 360 60 360", "drag 1260 360 60 360", "drag 1260 360 60 360", "wait 0.5");
+			Assert.InRange((float)zoomer.transform.position.x, 1.49f * width, 1.51f * width);
 		}
 	}
 
@@ -328,6 +336,10 @@ public class ToolsTests
 		dynamic score = NewObject(game, "Score");
 		dynamic scoreText = Add(score, game, "tk2dTextMesh");
 		Add(score, game, "LocalizationStyleStringMounter").Style = "Style_tk2d_Default";
+		// Without a style of its own a 2D Toolkit text keeps its font.
+		dynamic plain = NewObject(game, "Plain");
+		Add(plain, game, "tk2dTextMesh");
+		Add(plain, game, "LocalizationStyleStringMounter");
 		game.Do("wait 0.1");
 
 		float scale = Static(game, "Platformer", "CurRetinaScale");
@@ -339,12 +351,13 @@ public class ToolsTests
 		Assert.Equal((10f / scale, 1f), ((float)captionText.characterSize, (float)signText.characterSize));
 		Assert.Contains("tile Logo background_02", game.Do("screen Logo"));
 		Assert.Equal("Default_tk2d", (string)scoreText.font.name);
+		Assert.DoesNotContain("NullReferenceException", game.Log.ToString());
 
 		// A tk2d style makes text objects in its font, each under a name of its own.
 		dynamic style = Static(game, "InstancesManager", "LocalizationManager").CurLocalization.GetItem("Style_tk2d_Default");
 		dynamic label = style.InstanciateFont("Label");
 		dynamic other = style.InstanciateFont("Label", "Hi");
-		Assert.Equal(("Label0", "Label1"), ((string)label.name, (string)other.name));
+		Assert.Equal(("Label", "Label0"), ((string)label.name, (string)other.name));
 		Type mesh = GameType(game, "tk2dTextMesh");
 		Assert.Equal(("Template", "Hi"), ((string)label.GetComponent(mesh).FormattedText, (string)other.GetComponent(mesh).FormattedText));
 		Assert.Equal("Default_tk2d", (string)other.GetComponent(mesh).font.name);
