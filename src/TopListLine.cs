@@ -95,9 +95,9 @@ public class TopListLine : MonoBehaviourEx
 
         myInfo = info;
 
-        id = (int)info.Position;
+        id = info.Position;
 
-        NumLabel.text = ((int)(info.Position + 1)).ToString();
+        NumLabel.text = (info.Position + 1).ToString();
         if (NumLabel.text.Length == 1)
             NumLabel.text = "0" + NumLabel.text;
 
