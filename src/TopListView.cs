@@ -129,14 +129,14 @@ public class TopListView : MahjongViewController, IBackButtonProcessor
 		{
 			// One row per visible slot plus one spare for the wrap. For example, a 600-high panel
 			// with 80-high rows gives 8 + 1 = 9 rows.
-			int count = (Mathf.CeilToInt(ScrollView.panel.height / LinePrefab.UIWidget().height) + 1) * 1;
+			int count = Mathf.CeilToInt(ScrollView.panel.height / LinePrefab.UIWidget().height) + 1;
 			for (int i = 0; i < count; i++)
 			{
-				TopListLine TestLine = Instantiate(LinePrefab, Grid.transform).GetComponent<TopListLine>();
-				TestLine.transform.localPosition = Vector3.zero;
-				TestLine.transform.localScale = Vector3.one;
-				lineList.Add(TestLine);
-				TestLine.gameObject.SetActive(false);
+				TopListLine line = Instantiate(LinePrefab, Grid.transform).GetComponent<TopListLine>();
+				line.transform.localPosition = Vector3.zero;
+				line.transform.localScale = Vector3.one;
+				lineList.Add(line);
+				line.gameObject.SetActive(false);
 			}
 			Grid.onInitializeItem = OnInitializeItem;
 			isStart = false;
