@@ -38,7 +38,7 @@ public class TopListPartition
             var info = list[i] as LeaderBoardInfo;
             // Entries are keyed by position in the shared view collection; Add fails if a position
             // is already present.
-            view.leaderBoardInfoArrayList.Add(info.Position, info);
+            view.leaderBoardInfoByPosition.Add(info.Position, info);
         }
 
         leaderBoardInfoArrayListPartition = list;

@@ -33,7 +33,7 @@ public class TopListView : MahjongViewController, IBackButtonProcessor
 	public TopListLine playerLine;
 	public GameObject[] PlayerCorners;
 	public GameObject[] PlayerLineGameObjects;
-	public SortedDictionary<int, LeaderBoardInfo> leaderBoardInfoArrayList = new SortedDictionary<int, LeaderBoardInfo>();
+	public SortedDictionary<int, LeaderBoardInfo> leaderBoardInfoByPosition = new SortedDictionary<int, LeaderBoardInfo>();
 	public int maxArrayListSize = 20;
 	public List<TopListPartition> topListPartitions = new List<TopListPartition>();
     
@@ -220,7 +220,7 @@ public class TopListView : MahjongViewController, IBackButtonProcessor
 		else
 		{
 			TopListLine line = go.GetComponent<TopListLine>();
-			LeaderBoardInfo info = leaderBoardInfoArrayList[index];
+			LeaderBoardInfo info = leaderBoardInfoByPosition[index];
 			// The last rank gets the flag false, which the row uses to tell the bottom entry
 			// apart.
 			line.Init(info, info.Position != maxArrayListSize - 1);
@@ -229,7 +229,7 @@ public class TopListView : MahjongViewController, IBackButtonProcessor
 
 	private bool NotLoadedPos(int index)
 	{
-		return !leaderBoardInfoArrayList.ContainsKey(index);
+		return !leaderBoardInfoByPosition.ContainsKey(index);
 	}
 
 	public void OnLeftClick()
@@ -266,7 +266,7 @@ public class TopListView : MahjongViewController, IBackButtonProcessor
         else if (OnRevenge != null)
         {
             // Throws KeyNotFoundException if the picked position is not in the loaded rankings.
-            OnRevenge(layerListModel.layerIDs[selected], leaderBoardInfoArrayList[revengePlayer]);
+            OnRevenge(layerListModel.layerIDs[selected], leaderBoardInfoByPosition[revengePlayer]);
         }
 
         Close();
@@ -303,13 +303,13 @@ public class TopListView : MahjongViewController, IBackButtonProcessor
 		StopAllCoroutines();
 
 		// Replaced, not merged: a new layout starts from its first page only.
-		leaderBoardInfoArrayList = new SortedDictionary<int, LeaderBoardInfo>();
+		leaderBoardInfoByPosition = new SortedDictionary<int, LeaderBoardInfo>();
 
 		for (int i = 0; i < arrayList.Count; i++)
 		{
 			LeaderBoardInfo l = arrayList[i] as LeaderBoardInfo;
 			// Add throws on a duplicate Position in one response.
-			leaderBoardInfoArrayList.Add(l.Position, l);
+			leaderBoardInfoByPosition.Add(l.Position, l);
 			GameRoom.Instance.LoadPictureURL(this, l.AvatarUrl, l.OnAvatarLoadedCallback);
 		}
 
