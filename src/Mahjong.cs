@@ -635,12 +635,10 @@ public class Mahjong : MonoBehaviourExSingleton<Mahjong> {
                     continue;
                 }
 
-                var t1 = canBeAssigned2[i2];
-
                 int tileID = tileIDs[depth];
 
                 canBeAssigned2[i3].Id = tileID;
-                t1.Id = tileID;
+                canBeAssigned2[i2].Id = tileID;
 
                 if (GeneratePair(tileIDs, depth + 1))
                 {
@@ -649,12 +647,8 @@ public class Mahjong : MonoBehaviourExSingleton<Mahjong> {
 
                 // Undo of this level: both tiles go back to -1 so IsCreatable sees them as free
                 // again for the next try.
-                tileID = -1;
-
-                var tr = canBeAssigned2[i2];
-                var tr2 = canBeAssigned2[i3];
-                tr2.Id = tileID;
-                tr.Id = tileID;
+                canBeAssigned2[i3].Id = -1;
+                canBeAssigned2[i2].Id = -1;
             }
         }
         // Every pair at this level led to a dead end, so the caller must backtrack too.
