@@ -597,18 +597,18 @@ public class Mahjong : MonoBehaviourExSingleton<Mahjong> {
             return true;
         }
 
-        List<Tile> canBeAssigned2 = new List<Tile>();
+        List<Tile> candidates = new List<Tile>();
         for (int i = 0; i < iTCount; i++)
         {
             if (Singleton<PlayerController>.Instance.Layout.Tiles[i].IsCreatable())
             {
-                canBeAssigned2.Add(Singleton<PlayerController>.Instance.Layout.Tiles[i]);
+                candidates.Add(Singleton<PlayerController>.Instance.Layout.Tiles[i]);
             }
         }
 
         // Fewer than two candidates means no pair can be placed at this level, so the caller must
         // undo its pair and try another.
-        if (canBeAssigned2.Count < 2)
+        if (candidates.Count < 2)
         {
             return false;
         }
@@ -616,17 +616,17 @@ public class Mahjong : MonoBehaviourExSingleton<Mahjong> {
         // A random start and stride vary which pairs get tried first while the two nested loops
         // still visit every ordered index pair. Example with 5 candidates, startOffset 3, step 2,
         // xOffset 0: i1 = 0 pairs index 3 with index 0.
-        var startOffset = Randomizer.GetRandValue(0, canBeAssigned2.Count);
+        var startOffset = Randomizer.GetRandValue(0, candidates.Count);
         // Random range is (1, Count - 1). With exactly two candidates this may be an empty range;
         // what GetRandValue returns then depends on Randomizer.
-        var step = Randomizer.GetRandValue(1, canBeAssigned2.Count - 1);
+        var step = Randomizer.GetRandValue(1, candidates.Count - 1);
 
-        for (int xOffset = 0; xOffset < canBeAssigned2.Count; xOffset++)
+        for (int xOffset = 0; xOffset < candidates.Count; xOffset++)
         {
-            for (int i1 = 0; i1 < canBeAssigned2.Count; i1++)
+            for (int i1 = 0; i1 < candidates.Count; i1++)
             {
-                int i2 = (startOffset + i1) % canBeAssigned2.Count;
-                int i3 = (i2 + step + xOffset) % canBeAssigned2.Count;
+                int i2 = (startOffset + i1) % candidates.Count;
+                int i3 = (i2 + step + xOffset) % candidates.Count;
 
                 // Skips the case where both indices land on the same tile, since a tile cannot
                 // pair with itself.
@@ -637,8 +637,8 @@ public class Mahjong : MonoBehaviourExSingleton<Mahjong> {
 
                 int tileID = tileIDs[depth];
 
-                canBeAssigned2[i3].Id = tileID;
-                canBeAssigned2[i2].Id = tileID;
+                candidates[i3].Id = tileID;
+                candidates[i2].Id = tileID;
 
                 if (GeneratePair(tileIDs, depth + 1))
                 {
@@ -647,8 +647,8 @@ public class Mahjong : MonoBehaviourExSingleton<Mahjong> {
 
                 // Undo of this level: both tiles go back to -1 so IsCreatable sees them as free
                 // again for the next try.
-                canBeAssigned2[i3].Id = -1;
-                canBeAssigned2[i2].Id = -1;
+                candidates[i3].Id = -1;
+                candidates[i2].Id = -1;
             }
         }
         // Every pair at this level led to a dead end, so the caller must backtrack too.
