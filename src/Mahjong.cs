@@ -92,9 +92,9 @@ public class Mahjong : MonoBehaviourExSingleton<Mahjong> {
         get
         {
             LayerListModel lm = CurrentGameState.Instance.GetModel<LayerListModel>("Layers.LayerListModel");
-            string LayerName = lm.GetIDFromName(Singleton<PlayerController>.Instance.StartLayout.Name);
-            string LayoutSeed = Singleton<PlayerController>.Instance.StartLayout.RandomSeed.ToString();
-            return LayerName + LayoutSeed;
+            string layerID = lm.GetIDFromName(Singleton<PlayerController>.Instance.StartLayout.Name);
+            string layoutSeed = Singleton<PlayerController>.Instance.StartLayout.RandomSeed.ToString();
+            return layerID + layoutSeed;
         }
     }
 
