@@ -448,9 +448,9 @@ public class Mahjong : MonoBehaviourExSingleton<Mahjong> {
             int seed = ++Singleton<PlayerController>.Instance.Layout.RandomSeed;
             var isSuccess = GenerateSolvableBoardImages(seed);
 
-            var windowStarter = InstancesManager.WindowsManager.CreateWindow<NoMoreMatchesView>(new NoMoreMatchesStarter(isSuccess));
-            windowStarter.View.Show();
-            PauseTimerForUI(windowStarter.View);
+            var noMoreMatchesWindow = InstancesManager.WindowsManager.CreateWindow<NoMoreMatchesView>(new NoMoreMatchesStarter(isSuccess));
+            noMoreMatchesWindow.View.Show();
+            PauseTimerForUI(noMoreMatchesWindow.View);
         }
 
         // The banner only appears once half or more of the starting tiles have been removed.
@@ -917,9 +917,9 @@ public class Mahjong : MonoBehaviourExSingleton<Mahjong> {
             int seed = ++Singleton<PlayerController>.Instance.Layout.RandomSeed;
             var isSuccess = GenerateSolvableBoardImages(seed);
 
-            var windowStarter = InstancesManager.WindowsManager.CreateWindow<NoMoreMatchesView>(new NoMoreMatchesStarter(isSuccess));
-            windowStarter.View.Show();
-            PauseTimerForUI(windowStarter.View);
+            var noMoreMatchesWindow = InstancesManager.WindowsManager.CreateWindow<NoMoreMatchesView>(new NoMoreMatchesStarter(isSuccess));
+            noMoreMatchesWindow.View.Show();
+            PauseTimerForUI(noMoreMatchesWindow.View);
         }
         if (OnMatchAnimEnd != null)
         {
