@@ -402,7 +402,7 @@ public class Mahjong : MonoBehaviourExSingleton<Mahjong> {
         Singleton<PlayerController>.Instance.PlayerInfo.InNewgameMenu = false;
     }
 
-    public void Restart(bool feel = false)
+    public void Restart(bool fill = false)
     {
         Clear();
 
@@ -410,7 +410,7 @@ public class Mahjong : MonoBehaviourExSingleton<Mahjong> {
 
         CameraZoomer.Instance.ZoomOut(0); // Zoom for not full loaded board
         Singleton<PlayerController>.Instance.Layout = new Layout(Singleton<PlayerController>.Instance.StartLayout);
-        CreateBoard(feel);
+        CreateBoard(fill);
 
         gameInterface = InstancesManager.WindowsManager.CreateWindow<GameInterfaceView>(new GameInterfaceStarter());
         gameInterface.View.OnSettingsOpen += OnSettingsOpen;
