@@ -751,7 +751,6 @@ public class GameRoom : MonoBehaviourExSingleton<GameRoom>
         // The server expects the layout number shifted down by 100, so a layoutID of "105" is sent
         // as "5". Convert.ToInt32 throws on a non-numeric or null layoutID before any request is
         // made.
-        string tmp = (Convert.ToInt32(layerID) - 100).ToString();
         string layerIDLeaderBoard = (Convert.ToInt32(layerID) - 100).ToString();
         string gametimeToLeaderBoard = gametime.ToString();
 
@@ -767,7 +766,7 @@ public class GameRoom : MonoBehaviourExSingleton<GameRoom>
 
         WWWForm form = new WWWForm();
         form.AddField(@"gamerSessionID", gamerSessionID);
-        form.AddField(@"layoutID", tmp);
+        form.AddField(@"layoutID", layerIDLeaderBoard);
         form.AddField(@"gametime", gametimeToLeaderBoard);
         form.AddField(@"victory", victory.ToString());
         StartCoroutine(WaitForDataGameResult(CreateWWW2(@"CommitGameResult", form), timeout, layerID, victory, gametime, OnCommitGameResultCallbackSuccess, OnCommitGameResultCallbackFail));
@@ -852,8 +851,7 @@ public class GameRoom : MonoBehaviourExSingleton<GameRoom>
     {
         WWWForm form = new WWWForm();
         form.AddField(@"gamerSessionID", gamerSessionID);
-        string tmp = (Convert.ToInt32(layoutID) - 100).ToString();
-        form.AddField(@"layoutID", tmp);
+        form.AddField(@"layoutID", (Convert.ToInt32(layoutID) - 100).ToString());
         StartCoroutine(WaitForData(CreateWWW2(@"GetLeaderBoardUserPos", form), timeout, OnGetMyLeaderBoardSuccessCallback, OnGetMyLeaderBoardFailCallback));
         Debug.Log("GetMyLeaderBoard");
     }
@@ -881,8 +879,7 @@ public class GameRoom : MonoBehaviourExSingleton<GameRoom>
     {
         WWWForm form = new WWWForm();
         form.AddField(@"gamerSessionID", gamerSessionID);
-        string tmp = (Convert.ToInt32(layoutID) - 100).ToString();
-        form.AddField(@"layoutID", tmp);
+        form.AddField(@"layoutID", (Convert.ToInt32(layoutID) - 100).ToString());
         form.AddField(@"startPosition", startPos.ToString());
         form.AddField(@"quantityPositions", count.ToString());
         StartCoroutine(WaitForData(CreateWWW2(@"GetLeaderBoard", form), timeout, OnGetLeaderBoardSuccessCallback, OnGetLeaderBoardFailCallback));
@@ -917,8 +914,7 @@ public class GameRoom : MonoBehaviourExSingleton<GameRoom>
     {
         WWWForm form = new WWWForm();
         form.AddField(@"gamerSessionID", gamerSessionID);
-        string tmp = (Convert.ToInt32(layoutID) - 100).ToString();
-        form.AddField(@"layoutID", tmp);
+        form.AddField(@"layoutID", (Convert.ToInt32(layoutID) - 100).ToString());
         StartCoroutine(WaitForData(CreateWWW2(@"GetQuantityPlayers", form), timeout, OnGetQuantityPlayersSuccessCallback, OnGetQuantityPlayersFailCallback));
         Debug.Log("GetQuantityPlayers");
     }
