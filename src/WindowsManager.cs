@@ -511,26 +511,26 @@ public class WindowsManager : ICoreManager
 			var visible = view.gameObject.activeInHierarchy;
 			
 			var info = view.TypeInfo;
-			var td = view.GetTransientData();
+			var transientData = view.GetTransientData();
 			view.DestroyWindow(true);
 			
-			ViewController nv = null;
+			ViewController newView = null;
 			
 			if (visible)
 			{
-				nv = CreateWindow(info, td).View;
-				nv.ShowImmediate();
+				newView = CreateWindow(info, transientData).View;
+				newView.ShowImmediate();
 				// The rebuilt window takes back the old window's depth; these depths are applied
 				// at the end, after all windows exist.
-				panelDepths.Add(nv.CachedPanel, depths[i]);
+				panelDepths.Add(newView.CachedPanel, depths[i]);
 			}
 			else
 			{
-				nv = PreloadWindow(info, CurrentOrientation);
+				newView = PreloadWindow(info, CurrentOrientation);
 			}
 			// No hidden copy is made when one for this orientation is there already.
-			if (nv != null)
-				viewsToCopy.Add(new KeyValuePair<ViewController, string>(nv, parentName));
+			if (newView != null)
+				viewsToCopy.Add(new KeyValuePair<ViewController, string>(newView, parentName));
 		}
 		
 		// Parents are assigned only after every window exists so that GetWindow finds the new
@@ -580,7 +580,7 @@ public class WindowsManager : ICoreManager
 		
 		if (guiRoot != null)
 		{
-			uiRoot = GameObject.Instantiate(guiRoot) as GameObject;
+			uiRoot = GameObject.Instantiate(guiRoot);
 			uiRoot.name = uiRoot.name.Replace("(Clone)", string.Empty);
 			// The UIRoot component is passed to DontDestroyOnLoad, so its whole GameObject is kept
 			// across scene loads.
@@ -591,9 +591,9 @@ public class WindowsManager : ICoreManager
 		
 		if (guiRoot != null)
 		{
-			GameObject guif = GameObject.Instantiate(guiRoot) as GameObject;
-			guif.name = guif.name.Replace("(Clone)", string.Empty);
-			GameObject.DontDestroyOnLoad(guif);
+			GameObject effectsLayer = GameObject.Instantiate(guiRoot);
+			effectsLayer.name = effectsLayer.name.Replace("(Clone)", string.Empty);
+			GameObject.DontDestroyOnLoad(effectsLayer);
 		}
 		
 		// Must come after the root is created: the prefab's manual size becomes the base for later
@@ -736,10 +736,10 @@ public class WindowsManager : ICoreManager
 	
 	private ViewController InstantiateView(GameObject prefab)
 	{
-		var tmp = GameObject.Instantiate(prefab, UIRoot.transform, false) as GameObject;
-		tmp.name = tmp.name.Replace("(Clone)", string.Empty);
-		tmp.transform.localScale = Vector3.one;
-		return tmp.ViewController();
+		var instance = GameObject.Instantiate(prefab, UIRoot.transform, false);
+		instance.name = instance.name.Replace("(Clone)", string.Empty);
+		instance.transform.localScale = Vector3.one;
+		return instance.ViewController();
 	}
 	
 	public ViewController PreloadWindow(IWindowStarter starter)
@@ -759,8 +759,7 @@ public class WindowsManager : ICoreManager
 		
 		if (LoadedPrefabs.ContainsKey(windowName) && LoadedPrefabs[windowName].ContainsOrientedPrefab(orientation)) return null;
 		
-		DeviceScreenOrientation actualOrientation = orientation;
-		var loadedPrefab = LoadWindowPrefabSafe(starter, actualOrientation);
+		var loadedPrefab = LoadWindowPrefabSafe(starter, orientation);
 		
 		if (loadedPrefab != null)
 		{
@@ -945,11 +944,11 @@ public class WindowsManager : ICoreManager
 	{
 		// A uniqueID has the form "typeName!id", for example "Menu_Shop!2". Any other form returns
 		// null; a part after '!' that is not a number makes int.Parse throw.
-		var sepIndex = uniqueID.Split('!');
-		if (sepIndex.Length != 2) return null;
-		int num = int.Parse(sepIndex[1]);
+		var parts = uniqueID.Split('!');
+		if (parts.Length != 2) return null;
+		int id = int.Parse(parts[1]);
 		
-		return GetWindow(sepIndex[0], num);
+		return GetWindow(parts[0], id);
 	}
 	
 	public List<ViewController> GetAllWindows(string typeName)
@@ -969,9 +968,9 @@ public class WindowsManager : ICoreManager
 	public List<ViewController> GetAllWindows()
 	{
 		var result = new List<ViewController>();
-		foreach (var WND in LoadedPrefabs)
+		foreach (var pair in LoadedPrefabs)
 		{
-			var wnds = WND.Value.GetWnds(false);
+			var wnds = pair.Value.GetWnds(false);
 			foreach (var w in wnds)
 				if (!result.Contains(w))
 					result.Add(w);
@@ -1045,8 +1044,8 @@ public class WindowsManager : ICoreManager
 	/// </summary>
 	private void ClearDestroyedWindows()
 	{
-		foreach (var VARIABLE in LoadedPrefabs)
-			VARIABLE.Value.CleanUp();
+		foreach (var pair in LoadedPrefabs)
+			pair.Value.CleanUp();
 	}
 	
 	#region Events
