@@ -43,7 +43,7 @@ public class ControlPrefabLinker : MonoBehaviourEx
 	
 	public bool Link()
 	{
-		GameObject loadedControlObject = (GameObject) Instantiate(prefab);
+		GameObject loadedControlObject = Instantiate(prefab);
 
 		if(loadedControlObject == null)
 		{
@@ -52,10 +52,10 @@ public class ControlPrefabLinker : MonoBehaviourEx
 
 		loadedControlObject.name = prefab.name;
 		// make sure our current position is retained: 
-		Vector3 currentScale = loadedControlObject.transform.localPosition;
+		Vector3 currentPosition = loadedControlObject.transform.localPosition;
 		loadedControlObject.transform.parent = transform;
 		loadedControlObject.transform.localScale = Vector3.one;
-		loadedControlObject.transform.localPosition = currentScale;
+		loadedControlObject.transform.localPosition = currentPosition;
 
 		if(loadedControl != null)
 		{
