@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class LoadLayoutView : MahjongViewController, IBackButtonProcessor {
     public event Action<string> OnLoad;
-    public UnityEngine.GameObject LinePrefab;
+    public GameObject LinePrefab;
 
     public UISprite LeftArrow;
     public UISprite RightArrow;

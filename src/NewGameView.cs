@@ -10,9 +10,9 @@ using UnityEngine;
 /// indicator per page.
 /// </summary>
 public class NewGameView : MahjongViewController, IBackButtonProcessor {
-    public UnityEngine.GameObject LayoutSVItemPrefab;
-    public UnityEngine.GameObject ScrollItemPrefab;
-    public UnityEngine.GameObject LayoutGridPrefab;
+    public GameObject LayoutSVItemPrefab;
+    public GameObject ScrollItemPrefab;
+    public GameObject LayoutGridPrefab;
     public UIScrollView ScrollView;
     public UIGrid Grid;
     public UIGrid ScrollItemsGrid;
