@@ -149,11 +149,11 @@ public class NewGameView : MahjongViewController, IBackButtonProcessor {
         var playerTime = Singleton<PlayerController>.Instance.PlayerInfo.OverallTime;
         var playerGamesPlayed = Singleton<PlayerController>.Instance.PlayerInfo.GamesPlayed;
         var playerGamesWon = Singleton<PlayerController>.Instance.PlayerInfo.GamesWon;
-        var playerSocialFbID = string.Empty;
-        var playerRating = (int)Singleton<PlayerController>.Instance.PlayerInfo.TimeControl;
-        var wait = InstancesManager.WindowsManager.CreateWindow<AccountView>(new AccountStarter(playerGamesPlayed, playerGamesWon, playerTime, playerSocialFbID, playerRating));
-        wait.View.Show();
-        wait.View.OnCreateNewGame += this.Close;
+        var playerCode = string.Empty;
+        var playerTimeControl = (int)Singleton<PlayerController>.Instance.PlayerInfo.TimeControl;
+        var accountWindow = InstancesManager.WindowsManager.CreateWindow<AccountView>(new AccountStarter(playerGamesPlayed, playerGamesWon, playerTime, playerCode, playerTimeControl));
+        accountWindow.View.Show();
+        accountWindow.View.OnCreateNewGame += this.Close;
     }
 
     /// <summary>
@@ -161,13 +161,13 @@ public class NewGameView : MahjongViewController, IBackButtonProcessor {
     /// page changes.
     /// </summary>
     private void Reposition() {
-        var c = Grid.GetComponent<UICenterOnChild>();
-        c.onFinished -= Reposition;
+        var centerOnChild = Grid.GetComponent<UICenterOnChild>();
+        centerOnChild.onFinished -= Reposition;
         Grid.Reposition();
-        c.CenterOn(startPage.transform);
+        centerOnChild.CenterOn(startPage.transform);
         NGUITools.ImmediatelyCreateDrawCalls(this.gameObject);
-        c.onCenter += OnScroll;
-        c.springStrength = 8f;
+        centerOnChild.onCenter += OnScroll;
+        centerOnChild.springStrength = 8f;
     }
 
     public void OnNewGameClick() {
@@ -208,15 +208,15 @@ public class NewGameView : MahjongViewController, IBackButtonProcessor {
     }
 
     private void OnScroll(GameObject go) {
-        var num = go.GetComponent<ScrollPage>().NumPage;
+        var page = go.GetComponent<ScrollPage>().NumPage;
         // Swiping to a page whose three layouts do not include the current selection selects that
         // page's first layout.
-        if (selected < num*3 || selected >= (num + 1)*3) {
-            Select(num*3);
+        if (selected < page*3 || selected >= (page + 1)*3) {
+            Select(page*3);
         }
         scrollItems[prevPage].UnSelect();
-        prevPage = num;
-        scrollItems[num].Select();
+        prevPage = page;
+        scrollItems[page].Select();
     }
 
     public override void OnBackButton() {
