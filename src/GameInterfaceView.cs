@@ -118,9 +118,9 @@ public class GameInterfaceView : MahjongViewController, IBackButtonProcessor
         var overAllTime = PlayerController.Instance.PlayerInfo.OverallTime;
         var playedGames = PlayerController.Instance.PlayerInfo.GamesPlayed;
         var wonGames = PlayerController.Instance.PlayerInfo.GamesWon;
-        var playerLevel = Mahjong.Instance.CurrentCode;
+        var currentCode = Mahjong.Instance.CurrentCode;
         var timeControl = (int)PlayerController.Instance.PlayerInfo.TimeControl;
-        var accountView = InstancesManager.WindowsManager.CreateWindow<AccountView>(new AccountStarter(playedGames, wonGames, overAllTime, playerLevel, timeControl)).View;
+        var accountView = InstancesManager.WindowsManager.CreateWindow<AccountView>(new AccountStarter(playedGames, wonGames, overAllTime, currentCode, timeControl)).View;
         accountView.OnTimeControlChange += OnTimeControlChange;
         accountView.Show();
         // The game timer is paused while the account window is open.
