@@ -23,12 +23,12 @@ public class LoadingPoints : MonoBehaviourEx {
     }
 
     private void ResizePoint() {
-        // Wraps to the last dot when the current one is dot 0, e.g. with 3 dots, p becomes 2.
-        var p = (curPoint - 1);
-        if (p == -1) {
-            p = Points.Length - 1;
+        // Wraps to the last dot when the current one is dot 0, e.g. with 3 dots, prevPoint becomes 2.
+        var prevPoint = curPoint - 1;
+        if (prevPoint == -1) {
+            prevPoint = Points.Length - 1;
         }
-        Tweeners.TweenUISpriteSize(Points[p], new Vector2(10, 10), delay);
+        Tweeners.TweenUISpriteSize(Points[prevPoint], new Vector2(10, 10), delay);
         // Each finished grow tween starts the next step, so the loop runs until OnDisable cancels
         // the tweens.
         Tweeners.TweenUISpriteSize(Points[curPoint], new Vector2(14, 14), delay)
