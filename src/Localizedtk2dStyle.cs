@@ -41,15 +41,15 @@ public class Localizedtk2dStyle : LocalizedBaseStyle
 				tm.maxChars = text.Length;
 				tm.text = text;
 				tm.Commit();
-				var xname = name;
+				var uniqueName = name;
 				var idx = 0;
 				// Appends 0, 1, 2… to the name until no other object has it; the new object is
 				// named only after the check.
-				while (GameObject.Find(xname) != null)
+				while (GameObject.Find(uniqueName) != null)
 				{
-					xname = name + (idx++);
+					uniqueName = name + (idx++);
 				}
-				go.name = xname;
+				go.name = uniqueName;
 				return go;
 			}
 			return null;
