@@ -96,24 +96,24 @@ public class CurrentGameState
 		}
 		if (dataNode != null)
 		{
-			DataNode dataNode2 = dataNode.Clone() as DataNode;
-			if (dataNode2 != null)
+			DataNode clone = dataNode.Clone() as DataNode;
+			if (clone != null)
 			{
-				dataNode2.DynamicAttachmentsStorage = DynamicAttachmentsStorage;
-				dataNode2.AttachedDynamicData = GetDynamicAttachment(dataNode2);
+				clone.DynamicAttachmentsStorage = DynamicAttachmentsStorage;
+				clone.AttachedDynamicData = GetDynamicAttachment(clone);
 				// Caching before linking lets circular links resolve to this clone instead of
 				// recursing without end.
-				cache.Add(path, new CacheItem(dataNode, dataNode2));
-				PerformLateLinking(dataNode2);
-				if (dataNode2.AttachedDynamicData != null)
+				cache.Add(path, new CacheItem(dataNode, clone));
+				PerformLateLinking(clone);
+				if (clone.AttachedDynamicData != null)
 				{
-					foreach (object datum in dataNode2.AttachedDynamicData.Data.Values)
+					foreach (object attachment in clone.AttachedDynamicData.Data.Values)
 					{
-						PerformLateLinking(datum as IModelLinksProvider);
+						PerformLateLinking(attachment as IModelLinksProvider);
 					}
 				}
-				dataNode2.OnCloned();
-				return dataNode2;
+				clone.OnCloned();
+				return clone;
 			}
 		}
 		return null;
@@ -188,31 +188,31 @@ public class CurrentGameState
 	/// </summary>
 	public List<T> GetAllModelsInGroup<T>(string path) where T : DataNode
 	{
-		List<string> list = new List<string>();
-		List<string> list2 = new List<string>();
+		List<string> staticPaths = new List<string>();
+		List<string> dynamicPaths = new List<string>();
 		// staticDataRoot must already be loaded; a partial Init never sets it.
-		DataNode root = staticDataRoot.Find(path);
-		DataNode root2 = dynamicDataRoot.Find(path);
-		GetAllModelsInGroup<T>(root, list);
-		GetAllModelsInGroup<T>(root2, list2);
-		List<string> list3 = new List<string>(list);
-		for (int i = 0; i < list2.Count; i++)
+		DataNode staticGroup = staticDataRoot.Find(path);
+		DataNode dynamicGroup = dynamicDataRoot.Find(path);
+		GetAllModelsInGroup<T>(staticGroup, staticPaths);
+		GetAllModelsInGroup<T>(dynamicGroup, dynamicPaths);
+		List<string> paths = new List<string>(staticPaths);
+		for (int i = 0; i < dynamicPaths.Count; i++)
 		{
-			if (!list3.Contains(list2[i]))
+			if (!paths.Contains(dynamicPaths[i]))
 			{
-				list3.Add(list2[i]);
+				paths.Add(dynamicPaths[i]);
 			}
 		}
-		List<T> list4 = new List<T>();
-		for (int j = 0; j < list3.Count; j++)
+		List<T> models = new List<T>();
+		for (int j = 0; j < paths.Count; j++)
 		{
-			T model = GetModel<T>(list3[j]);
+			T model = GetModel<T>(paths[j]);
 			if (model != null)
 			{
-				list4.Add(model);
+				models.Add(model);
 			}
 		}
-		return list4;
+		return models;
 	}
 
 	public static void GetAllModelsInGroup(DataNode root, List<string> res, string replaceDelimeter = "")
@@ -232,21 +232,21 @@ public class CurrentGameState
 		{
 			if (root is T)
 			{
-				string text = root.GetFullPath();
+				string path = root.GetFullPath();
 				if (string.IsNullOrEmpty(replaceDelimeter))
 				{
-					res.Add(text);
+					res.Add(path);
 				}
 				else
 				{
-					res.Add(text.Replace(".", replaceDelimeter));
+					res.Add(path.Replace(".", replaceDelimeter));
 				}
 			}
 			return;
 		}
-		foreach (KeyValuePair<string, DataNode> nestedDatum in root.NestedData)
+		foreach (KeyValuePair<string, DataNode> child in root.NestedData)
 		{
-			GetAllModelsInGroup<T>(nestedDatum.Value, res, replaceDelimeter);
+			GetAllModelsInGroup<T>(child.Value, res, replaceDelimeter);
 		}
 	}
 
@@ -272,21 +272,21 @@ public class CurrentGameState
 		{
 			if (root is T)
 			{
-				string text = root.GetFullPath();
+				string path = root.GetFullPath();
 				if (string.IsNullOrEmpty(replaceDelimeter))
 				{
-					res.Add(text);
+					res.Add(path);
 				}
 				else
 				{
-					res.Add(text.Replace(".", replaceDelimeter));
+					res.Add(path.Replace(".", replaceDelimeter));
 				}
 			}
 			return;
 		}
-		foreach (KeyValuePair<string, DataNode> nestedDatum in root.NestedData)
+		foreach (KeyValuePair<string, DataNode> child in root.NestedData)
 		{
-			GetAllModelsIDsInGroupRec<T>(nestedDatum.Value, res, replaceDelimeter);
+			GetAllModelsIDsInGroupRec<T>(child.Value, res, replaceDelimeter);
 		}
 	}
 
