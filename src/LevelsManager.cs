@@ -74,7 +74,7 @@ public class LevelsManager : MonoBehaviour, ICoreManager
             if (Levels[index].id == id)
                 return Levels[index];
         }
-        return (LevelsManager.Level) null;
+        return null;
     }
 
     public LevelsManager.Level GetLevel(string levelName)
@@ -84,7 +84,7 @@ public class LevelsManager : MonoBehaviour, ICoreManager
             if (Levels[index].GetName() == levelName)
                 return Levels[index];
         }
-        return (LevelsManager.Level) null;
+        return null;
     }
     
     /// <summary>
@@ -106,7 +106,7 @@ public class LevelsManager : MonoBehaviour, ICoreManager
             if (Groups[index].ContainsWay(id))
                 return Groups[index].GetWay(id);
         }
-        return (LevelsManager.Way) null;
+        return null;
     }
 
     public LevelsManager.Way GetWayGlobal(string wayName)
@@ -124,7 +124,7 @@ public class LevelsManager : MonoBehaviour, ICoreManager
             if (Groups[index].ContainsWay(wayName))
                 return Groups[index].GetWay(wayName);
         }
-        return (LevelsManager.Way) null;
+        return null;
     }
 
     public LevelsManager.Way GetWayFromCurrentLevel(string wayName)
@@ -139,7 +139,7 @@ public class LevelsManager : MonoBehaviour, ICoreManager
     public LevelsManager.Way GetWay(LevelsManager.Level fromLevel, string wayName)
     {
         if (fromLevel == null)
-            return (LevelsManager.Way) null;
+            return null;
         for (int index = 0; index < fromLevel.Ways.Count; ++index)
         {
             LevelsManager.Way way = fromLevel.Ways[index];
@@ -155,7 +155,7 @@ public class LevelsManager : MonoBehaviour, ICoreManager
                     return way;
             }
         }
-        return (LevelsManager.Way) null;
+        return null;
     }
 
     /// <summary>
@@ -165,8 +165,8 @@ public class LevelsManager : MonoBehaviour, ICoreManager
     /// </summary>
     public void RemoveLevel(int id)
     {
-        LevelsManager.Level byId = GetLevel(id);
-        if (byId == null)
+        LevelsManager.Level level = GetLevel(id);
+        if (level == null)
             return;
         for (int index1 = 0; index1 < this.Levels.Count; ++index1)
         {
@@ -174,21 +174,21 @@ public class LevelsManager : MonoBehaviour, ICoreManager
             {
                 // Compared through GetLevel rather than by id, so a way whose target is already
                 // missing (-1) gives null and never matches.
-                if (this.GetLevel(this.Levels[index1].Ways[index2].levelID) == byId)
+                if (this.GetLevel(this.Levels[index1].Ways[index2].levelID) == level)
                     this.Levels[index1].Ways[index2].levelID = -1;
             }
         }
         for (int index = 0; index < Groups.Count; ++index)
         {
-            if (Groups[index].Levels.Contains(byId.id))
-                Groups[index].Levels.Remove(byId.id);
+            if (Groups[index].Levels.Contains(level.id))
+                Groups[index].Levels.Remove(level.id);
             for (int index2 = 0; index2 < Groups[index].Ways.Count; ++index2)
             {
-                if (Groups[index].Ways[index2].levelID == byId.id)
+                if (Groups[index].Ways[index2].levelID == level.id)
                     Groups[index].Ways[index2].levelID = -1;
             }
         }
-        this.Levels.Remove(byId);
+        this.Levels.Remove(level);
         // The level is removed before ids shift, so a later level can take its old id without ever
         // being matched as the removed one.
         for (int index = 0; index < this.Levels.Count; ++index)
@@ -297,7 +297,7 @@ public class LevelsManager : MonoBehaviour, ICoreManager
             if (Levels[index].GetName() == lastSegment)
                 return Levels[index];
         }
-        return (LevelsManager.Level) null;
+        return null;
     }
 
     /// <summary>
@@ -555,13 +555,13 @@ public class LevelsManager : MonoBehaviour, ICoreManager
     public static LevelsManager.LoadingState levelLoadingState;
     private AsyncOperation loadingOp;
 
-    void OnSceneLoaded (Scene arg0, LoadSceneMode arg1)
+    void OnSceneLoaded (Scene scene, LoadSceneMode mode)
     {
         // Additive loads and scenes other than the current level are ignored, and the handler
         // stays subscribed until the expected scene arrives.
-        if (arg1 == LoadSceneMode.Additive)
+        if (mode == LoadSceneMode.Additive)
             return;
-        if (CurLevel.GetName() != arg0.name)
+        if (CurLevel.GetName() != scene.name)
             return;
         SceneManager.sceneLoaded -= OnSceneLoaded;
         
@@ -643,8 +643,8 @@ public class LevelsManager : MonoBehaviour, ICoreManager
     /// </summary>
     public string GetName()
     {
-      string[] strArray = this.name.Split('/');
-      return strArray[strArray.Length - 1];
+      string[] parts = this.name.Split('/');
+      return parts[parts.Length - 1];
     }
   }
 
@@ -810,7 +810,7 @@ public class LevelsManager : MonoBehaviour, ICoreManager
         if (this.ways[index].id == id)
           return this.ways[index];
       }
-      return (LevelsManager.Way) null;
+      return null;
     }
 
     public LevelsManager.Way GetWay(string wayName)
@@ -820,7 +820,7 @@ public class LevelsManager : MonoBehaviour, ICoreManager
         if (this.ways[index].name == wayName)
           return this.ways[index];
       }
-      return (LevelsManager.Way) null;
+      return null;
     }
   }
 }
