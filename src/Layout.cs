@@ -89,9 +89,9 @@ public class Layout
         };
         int w = tileMap.width;
         int h = tileMap.height;
-        int oldCount = tileMap.GetTilePrefabsListCount();
-        Debug.Log("Tile num: " + oldCount);
-        result.tiles = new List<Tile>(oldCount);
+        int tileCount = tileMap.GetTilePrefabsListCount();
+        Debug.Log("Tile num: " + tileCount);
+        result.tiles = new List<Tile>(tileCount);
 
         for (int l = 0; l < result.layersCount; l++)
         {
@@ -140,12 +140,12 @@ public class Layout
         // The midpoint rounds toward zero in integer division. For example, X from 2 to 7 gives 2
         // + 5/2 = 4. With no tiles the bounds stay at MaxValue and MinValue, but the shift loop
         // never runs.
-        int minCenterX = (maxx - minx) / 2 + minx;
-        int minCenterY = (maxy - miny) / 2 + miny;
+        int centerX = (maxx - minx) / 2 + minx;
+        int centerY = (maxy - miny) / 2 + miny;
         for (int i = 0; i < tiles.Count; ++i)
         {
-            tiles[i].X -= minCenterX;
-            tiles[i].Y -= minCenterY;
+            tiles[i].X -= centerX;
+            tiles[i].Y -= centerY;
         }
     }
 
