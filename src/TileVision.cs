@@ -196,11 +196,11 @@ public class TileVision : MonoBehaviourEx
 		LeanTween.moveLocal(gameObject, gameObject.transform.localPosition - Snap * 2, timeDissapear);
 	}
 
-	private void Dissapear(float obj)
+	private void Dissapear(float alpha)
 	{
-		BodySprite.SetAlpha(obj);
-		FrontSprite.SetAlpha(obj);
-		ShadowSprite.SetAlpha(obj);
+		BodySprite.SetAlpha(alpha);
+		FrontSprite.SetAlpha(alpha);
+		ShadowSprite.SetAlpha(alpha);
 	}
 
 	public void ShowEffect2()
@@ -308,7 +308,7 @@ public class TileVision : MonoBehaviourEx
 			}
 			else
 			{
-				LeanTween.value(gameObject, SqueezeLeft, 0.08f, 0.85f, (float)0.7).setEase(LeanTweenType.easeInCubic);
+				LeanTween.value(gameObject, SqueezeLeft, 0.08f, 0.85f, timeSqueeze).setEase(LeanTweenType.easeInCubic);
 				LeanTween.moveLocal(gameObject, new Vector3(transform.localPosition.x - BodyWidth - 5, transform.localPosition.y,
 					transform.localPosition.z), timeSqueeze).setEase(LeanTweenType.easeInCubic).setOnComplete(FullSqueeze);
 			}
