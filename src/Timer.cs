@@ -438,9 +438,8 @@ public class Timer
 	protected string GetTimeStringUseFormat(float seconds, string format)
 	{
 		DateTime minValue = new DateTime();
-		DateTime dateTime = new DateTime();
 		// An Advance past zero leaves a slightly negative remaining time, shown as zero.
-		dateTime = minValue.AddSeconds(Mathf.Max(0f, seconds));
+		DateTime dateTime = minValue.AddSeconds(Mathf.Max(0f, seconds));
 		return dateTime.ToString(format);
 	}
 
