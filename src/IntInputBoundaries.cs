@@ -13,21 +13,21 @@ public class IntInputBoundaries : MonoBehaviourEx {
 	public int DefaultValue = 30;
 
 	public void OnChange() {
-		Int32 num;
+		Int32 value;
 		try {
 			// Convert.ToInt32 throws on non-numeric text and on values outside the Int32 range, so
 			// both fall back to DefaultValue.
-			num = Convert.ToInt32(this.Label.text);
+			value = Convert.ToInt32(this.Label.text);
 		} catch (Exception) {
 			this.Label.text = DefaultValue.ToString();
 			UIInput.current.value = this.Label.text;
 			return;
 		}
                 
-		if (num < this.MinValue) {
+		if (value < this.MinValue) {
 			this.Label.text = this.MinValue.ToString();
 		}
-		if (num > this.MaxValue) {
+		if (value > this.MaxValue) {
 			this.Label.text = this.MaxValue.ToString();
 		}
 		// Pushes the clamped text back into the input that raised the change, or the field would
