@@ -611,7 +611,7 @@ public class InputManager : MonoBehaviour, ICoreManager
 					touchPosition += settings.offset;
 				}
 				
-				GameObject dragEnded = null;
+				GameObject startedObject = null;
 				
 				for (int j = 0; j < InstancesManager.SceneLayersManager.Layers.Count; ++j)
 				{
@@ -686,7 +686,7 @@ public class InputManager : MonoBehaviour, ICoreManager
 									pressedObjectsSet.Add(HitObject);
 									pressedObject.Add(CurrentFingerID, HitObject);
 
-									dragEnded = HitObject;
+									startedObject = HitObject;
 								}
 							}
 							
@@ -719,7 +719,7 @@ public class InputManager : MonoBehaviour, ICoreManager
 					}
 				}
 				
-				GameObject dragStarted = null;
+				GameObject lastObject = null;
 				
 				if (overedObject.ContainsKey(CurrentFingerID))
 				{
@@ -735,7 +735,7 @@ public class InputManager : MonoBehaviour, ICoreManager
 					{
 						CallSinkMethod(over, InputSink.InputMethod.OnMouseExitFromIM);
 						
-						dragStarted = over;
+						lastObject = over;
 						
 						overedObjectsSet.Remove(over);
 						overedObject.Remove(CurrentFingerID);
@@ -785,12 +785,12 @@ public class InputManager : MonoBehaviour, ICoreManager
 				
 				if (t.phase == TouchPhase.Began)
 				{
-					RaiseOnTouchStarted(CurrentFingerID, touchPosition, dragEnded);
+					RaiseOnTouchStarted(CurrentFingerID, touchPosition, startedObject);
 				}
 				
 				if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)
 				{
-					RaiseOnTouchEnded(CurrentFingerID, touchPosition, dragStarted);
+					RaiseOnTouchEnded(CurrentFingerID, touchPosition, lastObject);
 				}
 			}
 			
