@@ -78,9 +78,9 @@ public class OrthoCameraZoomer : CameraZoomer
 		cachedCamera.orthographicSize = orthoSource;
 		// The sensitive area's centre is sampled at both sizes and the size is then restored, so
 		// setup leaves the camera as it found it.
-		Vector2 vector = cachedCamera.ScreenToWorldPoint(new Vector3(SensitiveAreaRect.center.x, SensitiveAreaRect.center.y, 1f));
+		Vector2 centerAtSource = cachedCamera.ScreenToWorldPoint(new Vector3(SensitiveAreaRect.center.x, SensitiveAreaRect.center.y, 1f));
 		cachedCamera.orthographicSize = orthoTarget;
-		Vector2 vector2 = cachedCamera.ScreenToWorldPoint(new Vector3(SensitiveAreaRect.center.x, SensitiveAreaRect.center.y, 1f));
+		Vector2 centerAtTarget = cachedCamera.ScreenToWorldPoint(new Vector3(SensitiveAreaRect.center.x, SensitiveAreaRect.center.y, 1f));
 		cachedCamera.orthographicSize = orthoSource;
 		if (orthoTarget.Equals(orthoSource))
 		{
@@ -90,7 +90,7 @@ public class OrthoCameraZoomer : CameraZoomer
 		{
 			// This is the world shift of the area centre per unit of ortho change; ApplyZoom
 			// moves the camera back by it times the signed size delta to keep that centre steady.
-			centerOfZoomShift = new Vector3((vector2.x - vector.x) / (orthoTarget - orthoSource), (vector2.y - vector.y) / (orthoTarget - orthoSource), 0f);
+			centerOfZoomShift = new Vector3((centerAtTarget.x - centerAtSource.x) / (orthoTarget - orthoSource), (centerAtTarget.y - centerAtSource.y) / (orthoTarget - orthoSource), 0f);
 		}
 		OnStartMove += OrthoCameraZoomer_OnStartMove;
 		OnStopMove += OrthoCameraZoomer_OnStopMove;
@@ -115,48 +115,48 @@ public class OrthoCameraZoomer : CameraZoomer
 		{
 			// Pinch zoom: the scale comes from the change in distance between the two fingers,
 			// relative to the distance when the gesture started.
-			float num = Vector2.Distance(pos1, pos2);
+			float distance = Vector2.Distance(pos1, pos2);
 			// A zero start distance marks a new gesture, so the first call only records the
 			// baseline.
 			if (zoomStartDistance == 0f)
 			{
-				zoomStartDistance = num;
+				zoomStartDistance = distance;
 				zoomStartValue = orthoCurrent;
 			}
 			// Both fingers must be inside the area, and the spread must change by more than the
 			// threshold scaled by the retina factor, so jitter is ignored.
-			if (SensitiveAreaRect.Contains(pos1) && SensitiveAreaRect.Contains(pos2) && !(Mathf.Abs(num - zoomStartDistance) < zoomDistanceTreshold * Platformer.CurRetinaScale))
+			if (SensitiveAreaRect.Contains(pos1) && SensitiveAreaRect.Contains(pos2) && !(Mathf.Abs(distance - zoomStartDistance) < zoomDistanceTreshold * Platformer.CurRetinaScale))
 			{
-				if (zoomStartDistance <= num)
+				if (zoomStartDistance <= distance)
 				{
 					// The threshold is added or subtracted so the zoom starts from the baseline
 					// without a jump once the dead zone is crossed.
-					toOrtho = zoomStartValue * ((zoomStartDistance + zoomDistanceTreshold * Platformer.CurRetinaScale) / num);
+					toOrtho = zoomStartValue * ((zoomStartDistance + zoomDistanceTreshold * Platformer.CurRetinaScale) / distance);
 				}
 				else
 				{
-					toOrtho = zoomStartValue * ((zoomStartDistance - zoomDistanceTreshold * Platformer.CurRetinaScale) / num);
+					toOrtho = zoomStartValue * ((zoomStartDistance - zoomDistanceTreshold * Platformer.CurRetinaScale) / distance);
 				}
 				if (toOrtho < orthoMin)
 				{
 					// When clamped, the baseline is reset to the current spread, so reversing the
 					// pinch responds at once instead of winding back through the overshoot.
-					zoomStartDistance = num;
+					zoomStartDistance = distance;
 					zoomStartValue = orthoMin;
 					toOrtho = orthoMin;
 				}
 				else if (toOrtho > orthoMax)
 				{
-					zoomStartDistance = num;
+					zoomStartDistance = distance;
 					zoomStartValue = orthoMax;
 					toOrtho = orthoMax;
 				}
 				else
 				{
-					Vector2 vector = (pos1 + pos2) * 0.5f;
+					Vector2 midpoint = (pos1 + pos2) * 0.5f;
 					// Finger midpoint mapped to -1..1 around the screen centre; ApplyZoom pushes
 					// the camera toward it so the zoom follows the fingers.
-					ResolutionNormalizedShiftTouchPosition = new Vector2((vector.x - ResolutionShiftTouchPosition.x) / SensitiveAreaRect.width, (vector.y - ResolutionShiftTouchPosition.y) / SensitiveAreaRect.height) * 2f;
+					ResolutionNormalizedShiftTouchPosition = new Vector2((midpoint.x - ResolutionShiftTouchPosition.x) / SensitiveAreaRect.width, (midpoint.y - ResolutionShiftTouchPosition.y) / SensitiveAreaRect.height) * 2f;
 				}
 				isZooming = true;
 			}
@@ -209,28 +209,28 @@ public class OrthoCameraZoomer : CameraZoomer
 		{
 			// A corner point is measured before and after resizing; the world delta gives how far
 			// the view edges moved.
-			Vector3 vector = cachedCamera.ScreenToWorldPoint(new Vector3(SensitiveAreaRect.width, SensitiveAreaRect.height, 0f));
+			Vector3 cornerBefore = cachedCamera.ScreenToWorldPoint(new Vector3(SensitiveAreaRect.width, SensitiveAreaRect.height, 0f));
 			cachedCamera.orthographicSize = toOrtho;
-			float num = cachedCamera.orthographicSize - orthoCurrent;
+			float sizeDelta = cachedCamera.orthographicSize - orthoCurrent;
 			orthoCurrent = cachedCamera.orthographicSize;
-			Vector3 vector2 = cachedCamera.ScreenToWorldPoint(new Vector3(SensitiveAreaRect.width, SensitiveAreaRect.height, 0f));
-			Vector3 vector3 = vector2 - vector;
+			Vector3 cornerAfter = cachedCamera.ScreenToWorldPoint(new Vector3(SensitiveAreaRect.width, SensitiveAreaRect.height, 0f));
+			Vector3 cornerShift = cornerAfter - cornerBefore;
 			// The sign of the size change flips the shift, so zooming in moves toward the focus
 			// and zooming out moves away.
-			Vector2 vector4 = new Vector2(0f - Mathf.Sign(num) * Mathf.Abs(vector3.x) * ResolutionNormalizedShiftTouchPosition.x, 0f - Mathf.Sign(num) * Mathf.Abs(vector3.y) * ResolutionNormalizedShiftTouchPosition.y);
+			Vector2 focusShift = new Vector2(0f - Mathf.Sign(sizeDelta) * Mathf.Abs(cornerShift.x) * ResolutionNormalizedShiftTouchPosition.x, 0f - Mathf.Sign(sizeDelta) * Mathf.Abs(cornerShift.y) * ResolutionNormalizedShiftTouchPosition.y);
 			// The move area depends on the visible extent, so it must be rebuilt after the size
 			// change and before clamping.
 			UpdateMoveArea();
-			Vector3 vector5 = cameraTransform.position;
+			Vector3 position = cameraTransform.position;
 			if (isZoomingInPoint)
 			{
-				vector5 = zoomMovePos;
+				position = zoomMovePos;
 			}
 			else
 			{
-				vector5 += new Vector3(vector4.x, vector4.y, 0f) - centerOfZoomShift * num;
+				position += new Vector3(focusShift.x, focusShift.y, 0f) - centerOfZoomShift * sizeDelta;
 			}
-			ClampCameraPosition(vector5);
+			ClampCameraPosition(position);
 			// For example, source 10 and current 5 gives a zoom of 200.
 			currentZoom = orthoSource / orthoCurrent * 100f;
 			RaiseZoomEvent(orthoCurrent, orthoSource, orthoTarget);
@@ -245,11 +245,11 @@ public class OrthoCameraZoomer : CameraZoomer
 	{
 		Vector3 position = cameraTransform.position;
 		cameraTransform.position = new Vector3(0f, 0f, position.z);
-		Vector3 vector = cachedCamera.ViewportToWorldPoint(Vector3.zero);
-		Vector3 vector2 = cachedCamera.ViewportToWorldPoint(Vector3.one);
-		float width = RightTopPoint.x - vector2.x - (LeftBottomPoint.x - vector.x);
-		float height = RightTopPoint.y - vector2.y - (LeftBottomPoint.y - vector.y);
-		moveArea = new Rect(LeftBottomPoint.x - vector.x, LeftBottomPoint.y - vector.y, width, height);
+		Vector3 bottomLeft = cachedCamera.ViewportToWorldPoint(Vector3.zero);
+		Vector3 topRight = cachedCamera.ViewportToWorldPoint(Vector3.one);
+		float width = RightTopPoint.x - topRight.x - (LeftBottomPoint.x - bottomLeft.x);
+		float height = RightTopPoint.y - topRight.y - (LeftBottomPoint.y - bottomLeft.y);
+		moveArea = new Rect(LeftBottomPoint.x - bottomLeft.x, LeftBottomPoint.y - bottomLeft.y, width, height);
 		cameraTransform.position = position;
 	}
 
@@ -284,10 +284,10 @@ public class OrthoCameraZoomer : CameraZoomer
 				{
 					lastMovePosition = position;
 				}
-				float num = Vector2.Distance(position, lastMovePosition);
+				float distance = Vector2.Distance(position, lastMovePosition);
 				// A dead zone as large as the zoom threshold keeps a tap or an early pinch from
 				// starting a pan.
-				if (UseSensitiveArea && Mathf.Abs(num) < zoomDistanceTreshold)
+				if (UseSensitiveArea && Mathf.Abs(distance) < zoomDistanceTreshold)
 				{
 					return;
 				}
@@ -297,7 +297,7 @@ public class OrthoCameraZoomer : CameraZoomer
 			}
 			if (Vector2.Distance(lastMovePosition, position) > 1f)
 			{
-				Vector2 vector = lastMovePosition - position;
+				Vector2 delta = lastMovePosition - position;
 				lastMovePosition = position;
 				// Keeps a fixed-length window of recent drag deltas, five after OnStartMove fills
 				// it, for inertia on release.
@@ -305,8 +305,8 @@ public class OrthoCameraZoomer : CameraZoomer
 				{
 					PushPositions.Dequeue();
 				}
-				PushPositions.Enqueue(vector);
-				lastTouchMetrics = cachedCamera.ScreenToWorldPoint(new Vector3(SensitiveAreaRect.center.x + vector.x, SensitiveAreaRect.center.y + vector.y, 0f)) - cameraTransform.position;
+				PushPositions.Enqueue(delta);
+				lastTouchMetrics = cachedCamera.ScreenToWorldPoint(new Vector3(SensitiveAreaRect.center.x + delta.x, SensitiveAreaRect.center.y + delta.y, 0f)) - cameraTransform.position;
 				isMoving = true;
 			}
 		}
@@ -394,29 +394,29 @@ public class OrthoCameraZoomer : CameraZoomer
 	{
 		if (InstancesManager.InputManager.ZoomObjectIsContains(this))
 		{
-			List<Vector2> list = new List<Vector2>();
+			List<Vector2> deltas = new List<Vector2>();
 			int count = PushPositions.Count;
 			for (int i = 0; i < count; i++)
 			{
-				list.Add(PushPositions.Dequeue());
+				deltas.Add(PushPositions.Dequeue());
 			}
 			PushPositions.Clear();
-			if (list.Count > 0)
+			if (deltas.Count > 0)
 			{
 				// The largest recent delta sets the fling strength, scaled by 2.5 and sent for 1.5
 				// s with an ease-out.
-				list.Sort((Vector2 v1, Vector2 v2) => v2.magnitude.CompareTo(v1.magnitude));
+				deltas.Sort((Vector2 v1, Vector2 v2) => v2.magnitude.CompareTo(v1.magnitude));
 			}
-			if (list.Count > 0 && list[0].magnitude > zoomDistanceTreshold)
+			if (deltas.Count > 0 && deltas[0].magnitude > zoomDistanceTreshold)
 			{
 				InstancesManager.BatteryManager.AcquireResources();
-				Vector3 b = list[0] * 2.5f + screenCenter;
-				b = cachedCamera.ScreenToWorldPoint(Extensions.Z(b, 0f)) - cameraTransform.position;
+				Vector3 glide = deltas[0] * 2.5f + screenCenter;
+				glide = cachedCamera.ScreenToWorldPoint(Extensions.Z(glide, 0f)) - cameraTransform.position;
 				leanTweenIDInertia = LeanTween.value(base.gameObject, delegate(Vector3 val)
 				{
 					ClampCameraPosition(val);
 					RaiseMoveEvent(cameraTransform.position);
-				}, cameraTransform.position, cameraTransform.position + b, 1.5f).setEase(LeanTweenType.easeOutQuint).setOnComplete((Action)OnIntertiaFinished)
+				}, cameraTransform.position, cameraTransform.position + glide, 1.5f).setEase(LeanTweenType.easeOutQuint).setOnComplete((Action)OnIntertiaFinished)
 					.uniqueId;
 			}
 		}
