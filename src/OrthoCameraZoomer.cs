@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -66,13 +65,13 @@ public class OrthoCameraZoomer : CameraZoomer
 	protected override void InitialSetup()
 	{
 		// The camera's size at setup becomes the 100% reference for every later zoom conversion.
-		orthoSource = (orthoCurrent = (toOrtho = cachedCamera.orthographicSize));
+		orthoSource = orthoCurrent = toOrtho = cachedCamera.orthographicSize;
 		// For example, targetZoom 200 with a source size of 10 gives a target size of 5.
 		orthoTarget = 100f / targetZoom * orthoSource;
 		initialPosition = cameraTransform.position;
 		orthoMin = Mathf.Min(orthoSource, orthoTarget);
 		orthoMax = Mathf.Max(orthoSource, orthoTarget);
-		screenCenter = new Vector2((float)screenWidthShift, (float)screenHeightShift);
+		screenCenter = new Vector2(screenWidthShift, screenHeightShift);
 		ResolutionShiftTouchPosition.x = screenWidthShift;
 		ResolutionShiftTouchPosition.y = screenHeightShift;
 		cachedCamera.orthographicSize = orthoSource;
@@ -217,7 +216,7 @@ public class OrthoCameraZoomer : CameraZoomer
 			Vector3 cornerShift = cornerAfter - cornerBefore;
 			// The sign of the size change flips the shift, so zooming in moves toward the focus
 			// and zooming out moves away.
-			Vector2 focusShift = new Vector2(0f - Mathf.Sign(sizeDelta) * Mathf.Abs(cornerShift.x) * ResolutionNormalizedShiftTouchPosition.x, 0f - Mathf.Sign(sizeDelta) * Mathf.Abs(cornerShift.y) * ResolutionNormalizedShiftTouchPosition.y);
+			Vector2 focusShift = new Vector2(-Mathf.Sign(sizeDelta) * Mathf.Abs(cornerShift.x) * ResolutionNormalizedShiftTouchPosition.x, -Mathf.Sign(sizeDelta) * Mathf.Abs(cornerShift.y) * ResolutionNormalizedShiftTouchPosition.y);
 			// The move area depends on the visible extent, so it must be rebuilt after the size
 			// change and before clamping.
 			UpdateMoveArea();
@@ -262,7 +261,7 @@ public class OrthoCameraZoomer : CameraZoomer
 			RaiseStartMoveEvent(Vector2.zero);
 			if (Vector2.Distance(Vector2.zero, direction) > 1f)
 			{
-				lastTouchMetrics = cachedCamera.ScreenToWorldPoint(new Vector3(SensitiveAreaRect.center.x + direction.x, SensitiveAreaRect.center.y + direction.y, 0f)) - base.transform.position;
+				lastTouchMetrics = cachedCamera.ScreenToWorldPoint(new Vector3(SensitiveAreaRect.center.x + direction.x, SensitiveAreaRect.center.y + direction.y, 0f)) - transform.position;
 				isMoving = true;
 			}
 		}
@@ -379,7 +378,7 @@ public class OrthoCameraZoomer : CameraZoomer
 			PushPositions.Enqueue(Vector2.zero);
 			PushPositions.Enqueue(Vector2.zero);
 			PushPositions.Enqueue(Vector2.zero);
-			LeanTween.cancel(base.gameObject, leanTweenIDInertia, false);
+			LeanTween.cancel(gameObject, leanTweenIDInertia, false);
 			// The resource hold is released only if an inertia tween held one, matching the
 			// Acquire call in OnStopMove.
 			if (leanTweenIDInertia != -1)
@@ -412,17 +411,17 @@ public class OrthoCameraZoomer : CameraZoomer
 				InstancesManager.BatteryManager.AcquireResources();
 				Vector3 glide = deltas[0] * 2.5f + screenCenter;
 				glide = cachedCamera.ScreenToWorldPoint(Extensions.Z(glide, 0f)) - cameraTransform.position;
-				leanTweenIDInertia = LeanTween.value(base.gameObject, delegate(Vector3 val)
+				leanTweenIDInertia = LeanTween.value(gameObject, delegate(Vector3 val)
 				{
 					ClampCameraPosition(val);
 					RaiseMoveEvent(cameraTransform.position);
-				}, cameraTransform.position, cameraTransform.position + glide, 1.5f).setEase(LeanTweenType.easeOutQuint).setOnComplete((Action)OnIntertiaFinished)
+				}, cameraTransform.position, cameraTransform.position + glide, 1.5f).setEase(LeanTweenType.easeOutQuint).setOnComplete(OnInertiaFinished)
 					.uniqueId;
 			}
 		}
 	}
 
-	private void OnIntertiaFinished()
+	private void OnInertiaFinished()
 	{
 		leanTweenIDInertia = -1;
 		InstancesManager.BatteryManager.ReleaseResources();
@@ -435,11 +434,11 @@ public class OrthoCameraZoomer : CameraZoomer
 		// the stop event.
 		if (!(CurrentZoom <= SpringCalmVal))
 		{
-			LeanTween.cancel(base.gameObject, leanTweenIDSpring, false);
-			leanTweenIDSpring = LeanTween.value(base.gameObject, delegate(float val)
+			LeanTween.cancel(gameObject, leanTweenIDSpring, false);
+			leanTweenIDSpring = LeanTween.value(gameObject, delegate(float val)
 			{
 				CurrentZoom = val;
-			}, CurrentZoom, SpringCalmVal, 0.2f).setOnComplete((Action)ResetZoom).uniqueId;
+			}, CurrentZoom, SpringCalmVal, 0.2f).setOnComplete(ResetZoom).uniqueId;
 		}
 	}
 }
