@@ -64,7 +64,7 @@ public static class GameScene
 
 	static TileVision PreviewTile(string name, Transform parent, GameObject prefab)
 	{
-		var tile = (GameObject)Object.Instantiate(prefab, parent);
+		var tile = Object.Instantiate(prefab, parent);
 		tile.name = name;
 		tile.SetActive(false);
 		return tile.GetComponent<TileVision>();

@@ -493,7 +493,7 @@ public abstract class CameraZoomer : MonoBehaviourEx
 		zoomTweenId = LeanTween.value(gameObject, (float t) =>
 		{
 			ZoomInPointStep(from + (to - from) * t, start + (target - start) * t);
-		}, 0f, 1f, time).setOnComplete((Action)FinishZoomTween).uniqueId;
+		}, 0f, 1f, time).setOnComplete(FinishZoomTween).uniqueId;
 	}
 
 	private void ZoomInPointStep(float zoomFactor, Vector3 position)
