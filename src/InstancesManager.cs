@@ -287,7 +287,7 @@ public class InstancesManager : MonoBehaviour
 
         Settings.ApplyDefaults();
 
-        GameObject analyticsManager = Instantiate(Resources.Load<GameObject>(CoreEngineLoadableResources.Analytics)) as GameObject;
+        Instantiate(Resources.Load<GameObject>(CoreEngineLoadableResources.Analytics));
 
         // Accessing LevelsManager here creates it if BaseInit has not run yet.
         LevelsManager.OnLevelLoaded += OnLevelLoaded;
