@@ -9,9 +9,9 @@ public class AdsOverlapTilesController : MonoBehaviourExSingleton<AdsOverlapTile
 	private bool isBannerRealActive;
 	private Rect bannerRect;
 	public float dpi;
-	private float sbw;
-	private float sbh;
-	private float rw;
+	private float bannerWidth;
+	private float bannerHeight;
+	private float referenceWidth;
 
 	protected override void Awake()
 	{
@@ -20,11 +20,11 @@ public class AdsOverlapTilesController : MonoBehaviourExSingleton<AdsOverlapTile
 		dpi = Screen.dpi;
 		// Banner size in pixels, 320x50 units scaled by whole multiples of 160 dpi. For example,
 		// 480 dpi gives 960x150.
-		sbw = 320 * (int)Mathf.Round(dpi / 160f);
-		sbh = 50 * (int)Mathf.Round(dpi / 160f);
+		bannerWidth = 320 * (int)Mathf.Round(dpi / 160f);
+		bannerHeight = 50 * (int)Mathf.Round(dpi / 160f);
 		// Screen width in units of a 750-high reference. For example, 1920x1080 gives 1333.
-		rw = (int) (750f / Screen.height*Screen.width);
-		bannerRect = new Rect(0, 0, sbw, sbh);
+		referenceWidth = (int) (750f / Screen.height*Screen.width);
+		bannerRect = new Rect(0, 0, bannerWidth, bannerHeight);
 		Zoomer.OnMove += OnMove;
 		Zoomer.OnZoom += OnZoom;
 	}
@@ -34,7 +34,7 @@ public class AdsOverlapTilesController : MonoBehaviourExSingleton<AdsOverlapTile
 		Check();
 	}
 
-	private void OnMove(Vector2 obj)
+	private void OnMove(Vector2 position)
 	{
 		Check();
 	}
@@ -46,10 +46,10 @@ public class AdsOverlapTilesController : MonoBehaviourExSingleton<AdsOverlapTile
 	{
 		if (!Mahjong.IsBannerActive) return;
 
-		bool actThen = isBannerRealActive;
+		bool wasActive = isBannerRealActive;
 		isBannerRealActive = CanShowBanner() && MahjongViewController.CanShowBanner;
 
-		if (isBannerRealActive != actThen)
+		if (isBannerRealActive != wasActive)
 		{
 			if (isBannerRealActive)
 			{
@@ -67,7 +67,7 @@ public class AdsOverlapTilesController : MonoBehaviourExSingleton<AdsOverlapTile
 		// A tile is taken as 61x75 reference units scaled by zoom percent. Screen points put y at
 		// the bottom, which is where the bottom-left banner sits.
 		float baseTileHeight = 75f * Zoomer.CurrentZoom / 100f / 750f * Screen.height;
-		float baseTileWidth = 61f * Zoomer.CurrentZoom / 100f / rw * Screen.width;
+		float baseTileWidth = 61f * Zoomer.CurrentZoom / 100f / referenceWidth * Screen.width;
 
 		var tiles = PlayerController.Instance.Layout.Tiles;
 		var tileRect = new Rect(0, 0, baseTileWidth, baseTileHeight);
